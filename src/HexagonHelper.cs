@@ -13,6 +13,11 @@ public static class HexagonHelper
 	public const float Z_TILED_TO_GLOBAL = 0.8660254f;
 	public const float Z_GLOBAL_TO_TILED = 1.1547005f;
 
+	/// <summary>
+	/// The six sides of a case, in the order FindSurroundingCases fills them
+	/// </summary>
+	public enum eMovements { BottomRight, Right, TopRight, BottomLeft, Left, TopLeft, Total }
+
 	// X is 0 for even line, .5 for odd line
 	// Z is 1 for each line
 	public static void ComputePositionFromTiled( int _PosX, int _PosZ, out Vector3 _Position )

@@ -160,7 +160,7 @@ public class MapLoader : MonoBehaviour
 		// (the path to Main Menu is very long and MapInfos could include something to say this!)
 		m_LoadingScreen.BaseSetup(string.Empty);
 
-		StartCoroutine(UnloadMap(MenuManager.ShowMainMenu));
+		StartCoroutine(UnloadMap(() => MenuManager.ShowMainMenu()));
 	}
 
 	public void GoToNextMap()

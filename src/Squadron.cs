@@ -96,7 +96,7 @@ public class Squadron : FSM<Squadron>, IEnumerable<Squadron>, ISaveInfo<Squadron
     /// <summary>
     /// The differents combat animations each squadron has
     /// </summary>
-    public enum eAnimationType { Idle, Move, Dead, Fight, Repair, Dig }
+    public enum eAnimationType { Idle, Move, Dead, Fight, Repair, Dig, Fall }
 
     /// <summary>
     /// The complete skill information about one squadron, will be duplicated on each squadron type and not on each squad

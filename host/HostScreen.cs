@@ -1,0 +1,87 @@
+// The start program's `screen` command: what a player would see, as text.
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+public static class HostScreen
+{
+	public static string Print()
+	{
+		StringBuilder text = new StringBuilder();
+		foreach (UIRoot root in UIRoot.list)
+		{
+			foreach (Transform menu in root.transform)
+			{
+				if (menu.gameObject.activeInHierarchy && menu.GetComponent<Camera>() == null)
+					PrintMenu(text, menu);
+			}
+		}
+
+		if (GameManager.Exists && Map.Exists)
+		{
+			foreach (Squadron squadron in Object.FindObjectsOfType<Squadron>())
+				PrintSquadron(text, squadron, "unit");
+			foreach (Building building in Object.FindObjectsOfType<Building>())
+			{
+				text.AppendFormat(CultureInfo.InvariantCulture, "building {0} {1} {2} strength {3}/{4}{5}\n", building.name,
+					building.InstInformations.IsOwned ? building.InstInformations.Owner.ToString() : "none",
+					building.Informations.Type, building.CurrentStrength, building.Informations.Strength,
+					building.NumGarrisonedUnits() > 0 ? " garrison " + building.NumGarrisonedUnits() : string.Empty);
+				foreach (Squadron squadron in building)
+					PrintSquadron(text, squadron, "  garrisoned");
+			}
+		}
+
+		if (Camera.main != null)
+		{
+			Vector3 position = Camera.main.transform.position;
+			text.AppendFormat(CultureInfo.InvariantCulture, "camera {0:0.00} {1:0.00} {2:0.00}\n", position.x, position.y, position.z);
+		}
+		return text.ToString();
+	}
+
+	private static void PrintSquadron(StringBuilder _Text, Squadron _Squadron, string _Kind)
+	{
+		if (!_Squadron.gameObject.activeInHierarchy && _Kind == "unit")
+			return;
+		_Text.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} {3} case {4} strength {5}/{6} level {7} ap {8}/{9}\n", _Kind,
+			_Squadron.Informations.Country, _Squadron.Informations.Type, _Squadron.name,
+			_Squadron.LinkedCase != null ? _Squadron.LinkedCase.name : "-",
+			_Squadron.CurrentStrength, _Squadron.Skills.Strength, _Squadron.Level,
+			_Squadron.CurrentActionPoints, _Squadron.TotalActionPoints);
+	}
+
+	private static bool InButton(Transform _Item, Transform _Menu)
+	{
+		for (Transform t = _Item; t != null && t != _Menu; t = t.parent)
+		{
+			if (t.GetComponent<UIButton>() != null)
+				return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// A menu with the text of its active labels and its active buttons
+	/// </summary>
+	private static void PrintMenu(StringBuilder _Text, Transform _Menu)
+	{
+		_Text.Append("[").Append(_Menu.name).Append("]\n");
+		foreach (UILabel label in _Menu.GetComponentsInChildren<UILabel>(false))
+		{
+			if (!string.IsNullOrEmpty(label.text) && !InButton(label.transform, _Menu))
+				_Text.Append("  ").Append(label.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append("\n");
+		}
+		foreach (UIButton button in _Menu.GetComponentsInChildren<UIButton>(false))
+		{
+			UILabel label = button.GetComponentInChildren<UILabel>();
+			_Text.Append("  button ").Append(button.name);
+			if (label != null && !string.IsNullOrEmpty(label.text))
+				_Text.Append(" \"").Append(label.text).Append("\"");
+			if (!button.isEnabled)
+				_Text.Append(" (disabled)");
+			_Text.Append("\n");
+		}
+	}
+}
