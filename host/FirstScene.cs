@@ -11,5 +11,6 @@ public static class FirstScene
 		sound.DefeatMusic = new FMODAsset { path = "event:/MUSIC/Defeat" };
 
 		new GameObject("StartAppManager").AddComponent<StartAppManager>();
+		new GameObject("MapLoader").AddComponent<MapLoader>();
 	}
 }

@@ -1,6 +1,7 @@
 // The start program's player loop: registers the prefab assets, builds the first scene, runs the
 // frames and turns each input command into what a player would do, as the Unity player would.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -78,7 +79,7 @@ public static class HostGame
 				Wait(ParseFloat(words[1]));
 				return string.Empty;
 			case "click":
-				return Click(words[1]);
+				return Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 0);
 			case "tap":
 				Press(words[1], words[2]);
 				Release(words[1], words[2]);
@@ -121,25 +122,27 @@ public static class HostGame
 	}
 
 	/// <summary>
-	/// The active UI object of that name, the last one created first (a popup over its menu)
+	/// The active UI object of that name, the last one created first (a popup over its menu), or the
+	/// _Index-th (from 1) of that name in hierarchy order (the buttons of a list)
 	/// </summary>
-	public static GameObject FindActive(string _Name)
+	public static GameObject FindActive(string _Name, int _Index = 0)
 	{
-		GameObject found = null;
+		List<GameObject> found = new List<GameObject>();
 		foreach (GameObject root in EngineHost.SceneRoots)
 		{
 			foreach (Transform t in root.GetComponentsInChildren<Transform>(false))
 			{
 				if (t.name == _Name && t.gameObject.activeInHierarchy)
-					found = t.gameObject;
+					found.Add(t.gameObject);
 			}
 		}
-		return found;
+		int index = _Index > 0 ? _Index - 1 : found.Count - 1;
+		return index >= 0 && index < found.Count ? found[index] : null;
 	}
 
-	private static string Click(string _Name)
+	private static string Click(string _Name, int _Index = 0)
 	{
-		GameObject target = FindActive(_Name);
+		GameObject target = FindActive(_Name, _Index);
 		if (target == null)
 		{
 			EngineHost.RunFrame();

@@ -242,6 +242,8 @@ public class MapLoader : MonoBehaviour
 
 		MenuManager.ShowLoadingScreen(false, false);
 
+		if (m_LoadingScreen == null)
+			SetupLoadingScreen();
 		if (m_LoadingScreen)
 			m_LoadingScreen.Setup(CurrentMap);
 

@@ -73,7 +73,16 @@ public class XMLMapInfos
 
     public bool IsMulti = false;
 
+    // Read through CampaignCountryName: XmlSerializer on Mono also checks the type that declares a
+    // nested enum, and Squadron (an IEnumerable without Add) fails that check.
+    [XmlIgnore]
     public Squadron.eCountry CampaignCountry;
+    [XmlElement("CampaignCountry")]
+    public string CampaignCountryName
+    {
+        get { return CampaignCountry.ToString(); }
+        set { CampaignCountry = (Squadron.eCountry)System.Enum.Parse(typeof(Squadron.eCountry), value); }
+    }
     public int CampaignMonth;
     public int CampaignYear;
     public int[] CampaignScore;

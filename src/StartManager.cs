@@ -51,11 +51,12 @@ public class StartManager : MonoBehaviour
 	public void ManagerStarted(MonoBehaviour _Manager)
 	{
 		m_ManagersToWait.Remove(_Manager);
-		RunCallbacks();
 	}
 
 	/// <summary>
-	/// The callback runs once, at the next notification or frame where no manager is starting
+	/// The callback runs once, at the next frame where no manager is starting (not at once when the last
+	/// manager tells it started: what that manager does next, e.g. MapLoader showing the game hud, comes
+	/// before the callbacks, which may show the tutorial over it)
 	/// </summary>
 	public void AddCallbackWhenStarted(EventDelegate.Callback _Callback)
 	{
@@ -77,7 +78,7 @@ public class StartManager : MonoBehaviour
 		if (IsStarting || m_Callbacks.Count == 0)
 			return;
 
-		// Callbacks added while these run wait for the next notification or frame
+		// Callbacks added while these run wait for the next frame
 		List<EventDelegate.Callback> tCallbacks = m_Callbacks;
 		m_Callbacks = new List<EventDelegate.Callback>();
 		for (int i = 0; i < tCallbacks.Count; ++i)
