@@ -18,6 +18,7 @@ public static class HostGame
 		if (_DataFolder != null)
 			EngineHost.PersistentDataPath = _DataFolder;
 		EngineHost.Reset();
+		FMOD_StudioSystem.instance.Playing.Clear();
 		EngineHost.FrameLength = 1.0f / 30.0f;
 
 		EngineHost.AssetMode = true;

@@ -63,6 +63,15 @@ public static class HostScreen
 	}
 
 	/// <summary>
+	/// Whether the UI object lies on the screen: tweens move hidden panels and widgets out of it
+	/// </summary>
+	private static bool OnScreen(Transform _Item)
+	{
+		Vector3 position = _Item.position;
+		return Mathf.Abs(position.x) <= Screen.width / 2 && Mathf.Abs(position.y) <= Screen.height / 2;
+	}
+
+	/// <summary>
 	/// A menu with the text of its active labels and its active buttons
 	/// </summary>
 	private static void PrintMenu(StringBuilder _Text, Transform _Menu)
@@ -70,11 +79,13 @@ public static class HostScreen
 		_Text.Append("[").Append(_Menu.name).Append("]\n");
 		foreach (UILabel label in _Menu.GetComponentsInChildren<UILabel>(false))
 		{
-			if (!string.IsNullOrEmpty(label.text) && !InButton(label.transform, _Menu))
+			if (!string.IsNullOrEmpty(label.text) && !InButton(label.transform, _Menu) && OnScreen(label.transform))
 				_Text.Append("  ").Append(label.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append("\n");
 		}
 		foreach (UIButton button in _Menu.GetComponentsInChildren<UIButton>(false))
 		{
+			if (!OnScreen(button.transform))
+				continue;
 			UILabel label = button.GetComponentInChildren<UILabel>();
 			_Text.Append("  button ").Append(button.name);
 			if (label != null && !string.IsNullOrEmpty(label.text))

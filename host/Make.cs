@@ -25,6 +25,10 @@ public static class Make
 	{
 		GameObject child = new GameObject(_Name);
 		child.transform.parent = _Parent.transform;
+		// At the parent's place, as a child added in the editor
+		child.transform.localPosition = Vector3.zero;
+		child.transform.localEulerAngles = Vector3.zero;
+		child.transform.localScale = Vector3.one;
 		child.layer = _Parent.layer;
 		if (!_Active)
 			child.SetActive(false);
