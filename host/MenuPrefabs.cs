@@ -19,14 +19,14 @@ public static partial class Prefabs
 		manager.PauseMenuPrefab = Registered("PauseMenu");
 		manager.LoadingScreenPrefab = Registered("LoadingScreen");
 		manager.BuildingMenuPrefab = Registered("BuildingMenu");
-		manager.InfoBarPrefab = Registered("BarInfo");
-		manager.InfoMenuPrefab = Registered("InfoUnit");
+		manager.InfoBarPrefab = Registered("InfoBar");
+		manager.InfoMenuPrefab = Registered("InfoMenu");
 	}
 
 	static GameObject Registered(string _Name)
 	{
 		GameObject prefab;
-		return Make.Prefabs.TryGetValue("Prefabs/GUI/" + _Name, out prefab) ? prefab : null;
+		return Make.Prefabs.TryGetValue("Prefabs/GUI/Menus/" + _Name, out prefab) ? prefab : null;
 	}
 
 	/// <summary>

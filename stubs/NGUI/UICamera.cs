@@ -74,6 +74,18 @@ public class UICamera : MonoBehaviour
 	{
 		s_LastWidth = Screen.width;
 		s_LastHeight = Screen.height;
+		if (onScreenResize == null)
+		{
+			return;
+		}
+		// Listeners whose object was destroyed (e.g. by a host reset) are dropped.
+		foreach (OnScreenResize d in onScreenResize.GetInvocationList())
+		{
+			if (d.Target is UnityEngine.Object && (UnityEngine.Object)d.Target == null)
+			{
+				onScreenResize -= d;
+			}
+		}
 		if (onScreenResize != null)
 		{
 			onScreenResize();
