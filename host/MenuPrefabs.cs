@@ -54,7 +54,7 @@ public static partial class Prefabs
 		movie.Path = "intro.ogv";
 		movie.Duration = 2.0f;
 		Make.Child<MeshRenderer>(logo.gameObject, "MoviePlane");
-		Splash(menu, "Splash_Title", "GAME_TITLE");
+		AddSubtitles(Splash(menu, "Splash_Title", "GAME_TITLE").gameObject);
 		return menu;
 	}
 
@@ -102,6 +102,7 @@ public static partial class Prefabs
 		FillCampaignPanel(panels.transform.Find("C_Campaign").gameObject);
 		panels.transform.Find("C_Load").gameObject.AddComponent<UIDeselectableMenu>();
 		panels.transform.Find("C_Options").gameObject.AddComponent<UIDeselectableMenu>();
+		FillOptionsPanel(panels.transform.Find("C_Options").gameObject);
 
 		// Credits: the scroller restarts each time the panel opens; the marker goes under the button
 		Make.Child<UITimedSlider>(panels.transform.Find("C_Credits").gameObject, "Slider_Credits");

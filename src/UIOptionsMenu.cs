@@ -259,7 +259,8 @@ public class UIOptionsMenu : UIMenuSelectionCheckBeforeChange
 		PlayerPrefs.Save();
 		SaveResult = "POPUP_SAVING_SUCCESS";
 		yield return new WaitForSeconds(1f);
-		//Tell GameManager to update options.
+		//Tell SoundManager and GameManager to update options.
+		SoundManager.Instance.LoadFromOptions();
 		if(GameManager.Exists)
 		{
 			// GameManager reads the new values from PlayerPrefs, so they must be saved first.
