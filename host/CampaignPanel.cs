@@ -8,21 +8,20 @@ public static partial class Prefabs
 	/// </summary>
 	public static void FillCampaignPanel(GameObject _Panel)
 	{
-		System.Array countries = System.Enum.GetValues(typeof(Squadron.eCountry));
-		PlayTweenOnEnable[] lists = new PlayTweenOnEnable[countries.Length];
-		foreach (Squadron.eCountry country in countries)
+		Squadron.eCountry[] countries = (Squadron.eCountry[])System.Enum.GetValues(typeof(Squadron.eCountry));
+		UIButton[] buttons = System.Array.ConvertAll(countries, c => Make.Button(_Panel, "B_Campaign_" + c, "MENU_CAMPAIGN_" + c));
+		PlayTweenOnEnable[] lists = System.Array.ConvertAll(countries, c =>
 		{
-			GameObject list = Make.Child(_Panel, "C_" + country);
+			GameObject list = Make.Child(_Panel, "C_" + c);
 			list.AddComponent<UIScrollView>();
-			list.AddComponent<UIMapScrollView>().CampaignCountry = country;
+			list.AddComponent<UIMapScrollView>().CampaignCountry = c;
 			Make.Child<UITable>(list, "Table");
-			lists[(int)country] = list.AddComponent<PlayTweenOnEnable>();
-		}
-		foreach (Squadron.eCountry country in countries)
+			return list.AddComponent<PlayTweenOnEnable>();
+		});
+		for (int i = 0; i < buttons.Length; ++i)
 		{
-			UIButton button = Make.Button(_Panel, "B_Campaign_" + country, "MENU_CAMPAIGN_" + country);
 			foreach (PlayTweenOnEnable list in lists)
-				EventDelegate.Add(button.onClick, list == lists[(int)country] ? (EventDelegate.Callback)list.Enable : list.Disable);
+				EventDelegate.Add(buttons[i].onClick, list == lists[i] ? (EventDelegate.Callback)list.Enable : list.Disable);
 		}
 	}
 }

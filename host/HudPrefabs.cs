@@ -55,7 +55,7 @@ public static partial class Prefabs
 		Make.Button(navigation.gameObject, "B_Tutorial", "MENU_TUTORIAL");
 		Make.Button(navigation.gameObject, "B_MainMenu", "MENU_MAINMENU").gameObject.AddComponent<UIPauseMainMenuButton>();
 		GameObject tutorial = Make.Child(navigation.MenuContainer, "C_Tutorial");
-		tutorial.AddComponent<TweenPosition>().enabled = false;
+		SlideIn(tutorial, new Vector3(2000.0f, 0.0f, 0.0f), Vector3.zero);
 		tutorial.AddComponent<UIDeselectableMenu>();
 		Make.Label(tutorial, "L_Tutorial", "TUTORIAL_TEXT");
 		EventDelegate.Add(Make.Button(tutorial, "B_QuitTutorial", "MENU_QUIT").onClick, tutorial.AddComponent<UITutorialMenu>().OnQuitTutorial);

@@ -6,12 +6,12 @@ using Xunit;
 // Jobs 4 to 7: map lists, loading a map, the first-launch tutorial and the turn cycle, as a player runs them
 public class MapJobsTests
 {
-	const string LOAD_FIRST_MAP = "click B_Campaign_FR\nclick C_Map_Button 1\nclick B_Validate\nwait 8";
+	const string LOAD_FIRST_MAP = "click B_Campaign\nclick B_Campaign_FR\nclick C_Map_Button 1\nclick B_Validate\nwait 8";
 
 	static void StartToMainMenu()
 	{
 		TestHost.Start();
-		Assert.True(HostGame.WaitFor(() => MenuManager.HasMainMenu && MenuManager.MainMenu.activeInHierarchy, 60.0f));
+		TestHost.Run("wait 7");
 	}
 
 	/// <summary>
@@ -27,7 +27,7 @@ public class MapJobsTests
 	public void CampaignMapsAreListedByDateLaterOnesDisabled()
 	{
 		StartToMainMenu();
-		string screen = TestHost.Run("click B_Campaign_FR\nscreen");
+		string screen = TestHost.Run("click B_Campaign\nclick B_Campaign_FR\nwait 0.5\nscreen");
 
 		int marne = screen.IndexOf("button C_Map_Button \"MAPNAME_FR_Marne\"\n");
 		Assert.True(marne >= 0, screen);

@@ -12,7 +12,7 @@ public class SquadronsManagerTests
 	static void LoadMap()
 	{
 		TestHost.Start();
-		HostGame.WaitFor(() => MenuManager.HasMainMenu && MenuManager.MainMenu.activeInHierarchy, 60.0f);
+		TestHost.Run("wait 7");
 		MapLoader.Instance.LoadMap("FR_Marne");
 		TestHost.Run("wait 7\nclick B_Continue\nwait 0.5");
 	}
