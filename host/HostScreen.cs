@@ -31,6 +31,7 @@ public static class HostScreen
 				foreach (Squadron squadron in building)
 					PrintSquadron(text, squadron, "  garrisoned");
 			}
+			PrintCases(text);
 		}
 
 		if (Camera.main != null)
@@ -45,11 +46,22 @@ public static class HostScreen
 	{
 		if (!_Squadron.gameObject.activeInHierarchy && _Kind == "unit")
 			return;
-		_Text.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} {3} case {4} strength {5}/{6} level {7} ap {8}/{9}\n", _Kind,
+		_Text.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} {3} case {4} strength {5}/{6} level {7} ap {8}/{9} facing {10:0}\n", _Kind,
 			_Squadron.Informations.Country, _Squadron.Informations.Type, _Squadron.name,
 			_Squadron.LinkedCase != null ? _Squadron.LinkedCase.name : "-",
 			_Squadron.CurrentStrength, _Squadron.Skills.Strength, _Squadron.Level,
-			_Squadron.CurrentActionPoints, _Squadron.TotalActionPoints);
+			_Squadron.CurrentActionPoints, _Squadron.TotalActionPoints, _Squadron.transform.localEulerAngles.y);
+	}
+
+	/// <summary>
+	/// The highlighted cases by highlight (side colours, move, attack), then the selected ones
+	/// </summary>
+	private static void PrintCases(StringBuilder _Text)
+	{
+		var shown = Map.Instance.GetComponentsInChildren<CaseSelection>(false).OrderBy(s => s.transform.parent.name, System.StringComparer.Ordinal)
+			.GroupBy(s => s.name.StartsWith("Selection") ? "selected" : s.GetComponent<Renderer>().material.name);
+		foreach (var group in shown.OrderBy(g => g.Key, System.StringComparer.Ordinal))
+			_Text.Append("cases ").Append(group.Key).Append(":").Append(string.Concat(group.Select(s => " " + s.transform.parent.name.Split('_')[0]))).Append("\n");
 	}
 
 	private static bool InButton(Transform _Item, Transform _Menu)

@@ -64,7 +64,7 @@ public static partial class Prefabs
 	}
 
 	/// <summary>
-	/// A map case on the Map layer, its collider the size of a hexagon, reached by rays cast down onto the map
+	/// A map case on the Map layer, a forest costing two moves, its collider the size of a hexagon, reached by rays cast down onto the map
 	/// </summary>
 	static Case CaseObject(GameObject _Object, Case.eType _Type)
 	{
@@ -72,6 +72,7 @@ public static partial class Prefabs
 		_Object.AddComponent<BoxCollider>().size = new Vector3(1.0f, 0.1f, HexagonHelper.Z_TILED_TO_GLOBAL);
 		Case caze = _Object.AddComponent<Case>();
 		caze.Type = _Type;
+		caze.MoveModifier = _Type == Case.eType.Forest ? 2 : 1;
 		return caze;
 	}
 
@@ -93,7 +94,7 @@ public static partial class Prefabs
 			prefab.AddComponent<Animator>();
 			Squadron squadron = prefab.AddComponent<Squadron>();
 			squadron.Skills = _Skills;
-			squadron.Informations = new Squadron.Information { Name = "NAMESQUADRON_" + _Type, Type = _Type, Country = country, MovementType = _Move, LevelUpGains = gains };
+			squadron.Informations = new Squadron.Information { Name = "NAMESQUADRON_" + _Type, Description = "DESCSQUADRON_" + _Type, Type = _Type, Country = country, MovementType = _Move, LevelUpGains = gains };
 			squadron.Sounds = new Squadron.Sound();
 			Make.Child(prefab, Squadron.BONE_PS_ALLY_VEHICLE);
 			Make.Child(Make.Child(prefab, Squadron.PARTICLE_SYSTEM_ALLY), "PS_Shot");
