@@ -74,8 +74,8 @@ public static partial class Prefabs
 		Make.Label(screen.PlayButton.gameObject, "Label").gameObject.AddComponent<UILocalize>();
 
 		MenuPrefab("Prefabs/GUI/Menus/BuildingMenu", "BuildingMenu").AddComponent<UIBuildingMenu>();
-		MenuPrefab("Prefabs/GUI/Menus/InfoBar", "BarInfo").AddComponent<UIUnitInfos>();
-		MenuPrefab("Prefabs/GUI/Menus/InfoMenu", "InfoUnit").AddComponent<UIExtendedUnitInfos>();
+		UnitInfos(MenuPrefab("Prefabs/GUI/Menus/InfoBar", "BarInfo").AddComponent<UIUnitInfos>());
+		UnitInfos(MenuPrefab("Prefabs/GUI/Menus/InfoMenu", "InfoUnit").AddComponent<UIExtendedUnitInfos>());
 
 		GameObject mapButton = Make.Prefab("Prefabs/GUI/NGUI_Tools/C_Map_Button");
 		mapButton.AddComponent<UIButton>();
@@ -97,6 +97,17 @@ public static partial class Prefabs
 		EngineHost.RegisterPrefab(_Path, menu);
 		Make.Prefabs[_Path] = menu;
 		return menu;
+	}
+
+	/// <summary>
+	/// A unit's name, level, attack values by movement type and armor
+	/// </summary>
+	static void UnitInfos(UIUnitInfos _Infos)
+	{
+		Make.Label(_Infos.gameObject, "L_UnitName").gameObject.AddComponent<UILocalize>();
+		MultiState(_Infos.gameObject, "S_Lvl", "Lvl_0", "Lvl_1", "Lvl_2", "Lvl_3", "Lvl_4", "Lvl_5", "Lvl_6", "Lvl_7", "Lvl_8");
+		foreach (string value in new[] { "L_Ground", "L_Air", "L_Sea", "L_Armor" })
+			Make.Label(_Infos.gameObject, value);
 	}
 
 	/// <summary>

@@ -27,6 +27,8 @@ public class MapJobsTests
 	public void CampaignMapsAreListedByDateLaterOnesDisabled()
 	{
 		StartToMainMenu();
+		// A best score above two of the map's three thresholds (300, 330, 350)
+		SaveManager.CurrentPlayerSave.SaveCampaignStatus("FR_Marne", 335);
 		string screen = TestHost.Run("click B_Campaign\nclick B_Campaign_FR\nwait 0.5\nscreen");
 
 		int marne = screen.IndexOf("button C_Map_Button \"MAPNAME_FR_Marne\"\n");
@@ -35,7 +37,7 @@ public class MapJobsTests
 		Assert.DoesNotContain("MAPNAME_DE", screen);
 		UIMapInfos[] maps = MenuManager.MainMenu.GetComponentsInChildren<UIMapInfos>();
 		Assert.Equal(new[] { "1", "2" }, maps.Select(m => m.GetComponentsInChildren<UILabel>().First(l => l.name == "L_Num").text));
-		Assert.Equal(0, maps[0].GetComponentInChildren<UICounterSprite>().Count);
+		Assert.Equal(new[] { 2, 0 }, maps.Select(m => m.GetComponentInChildren<UICounterSprite>().Count));
 	}
 
 	[Fact]
