@@ -133,20 +133,20 @@ public static partial class Prefabs
 				bool border = x < 0 || z < 0 || x == map.SizeX || z == map.SizeZ;
 				char letter = border ? '-' : MAP_GRID[z][x];
 				Country side = char.IsUpper(letter) ? _P1 : _P2;
-				string building = "HBC".IndexOf(char.ToUpper(letter)) < 0 ? null : letter == 'C' ? "City" : char.ToUpper(letter) == 'H' ? "Headquarters" : "Factory";
-				string type = building != null ? building + "_1" : border ? "MapBorder" : letter == 'F' ? "Forest" : "Plain";
+				int building = "HBC".IndexOf(char.ToUpper(letter)), unit = "IAST".IndexOf(char.ToUpper(letter));
+				Case.eType caseType = building >= 0 ? Case.eType.Custom : border ? Case.eType.MapBorder : letter == 'F' ? Case.eType.Forest : Case.eType.Plain;
+				Building.eType buildingType = new[] { Building.eType.Headquarters, Building.eType.Factory, Building.eType.City }[Math.Max(building, 0)];
 				Vector3 position;
 				HexagonHelper.ComputePositionFromTiled(x, z, out position);
-				GameObject caze = Make.Child(map.gameObject, x + "." + z + "_" + type + "-" + _Season + "-0");
+				GameObject caze = Make.Child(map.gameObject, x + "." + z + "_" + (building >= 0 ? buildingType + "_1" : caseType.ToString()) + "-" + _Season + "-0");
 				caze.transform.position = position;
-				CaseObject(caze, building != null ? Case.eType.Custom : (Case.eType)Enum.Parse(typeof(Case.eType), type));
-				if (building != null)
-					BuildingOn(caze, (Building.eType)Enum.Parse(typeof(Building.eType), building), letter != 'C', side);
+				CaseObject(caze, caseType);
+				if (building >= 0)
+					BuildingOn(caze, buildingType, letter != 'C', side);
 
-				int unit = "IASTias".IndexOf(letter);
 				if (unit >= 0)
 				{
-					UnitType unitType = new[] { UnitType.Infantry, UnitType.ArtilleryLight, UnitType.Sappers, UnitType.SupplyCar }[unit % 4];
+					UnitType unitType = new[] { UnitType.Infantry, UnitType.ArtilleryLight, UnitType.Sappers, UnitType.SupplyCar }[unit];
 					GameObject squadron = (GameObject)UnityEngine.Object.Instantiate(Make.Prefabs["Prefabs/Squadrons/Ground/" + unitType + "_" + side]);
 					squadron.name = unitType + "_" + side + "_" + x + "." + z;
 					squadron.transform.parent = squadrons.transform;
