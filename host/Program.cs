@@ -27,6 +27,8 @@ public static class Program
 			HostGame.WaitFor(() => MenuManager.HasMainMenu && MenuManager.MainMenu.activeInHierarchy, 60.0f);
 			Console.Write(HostGame.Execute("screen"));
 		}
+		// The player writes the preferences to disk when the app ends, as Unity does
+		UnityEngine.PlayerPrefs.Save();
 		return 0;
 	}
 }
