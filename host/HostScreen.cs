@@ -51,6 +51,8 @@ public static class HostScreen
 			_Squadron.LinkedCase != null ? _Squadron.LinkedCase.name : "-",
 			_Squadron.CurrentStrength, _Squadron.Skills.Strength, _Squadron.Level,
 			_Squadron.CurrentActionPoints, _Squadron.TotalActionPoints, _Squadron.transform.localEulerAngles.y);
+		foreach (Squadron carried in _Squadron)
+			PrintSquadron(_Text, carried, "  carried");
 	}
 
 	/// <summary>

@@ -137,4 +137,29 @@ public class UnitActionsTests
 		Assert.True(CursorIn<CursorStateBasic>());
 		Assert.Contains("Infantry_FR_1.1 case 1.1_Plain-Summer-0 strength 10/10 level 0 ap 3/3 facing 270\n", TestHost.Run("tap 1 1\nclick B_Rotate\ntap 0 1\nscreen"));
 	}
+
+	[Fact]
+	public void TransportTakesListedUnitsWithinItsLimitsAndLeavesThemInABuilding()
+	{
+		PlayFirstMap();
+		Case car = HostGame.FindCase("0.0").GetComponent<Case>();
+		Squadron sappers = Unit("Sappers_FR_1.2"), infantry = Unit("Infantry_FR_1.3");
+		Assert.False(car.IsReachable(Unit("ArtilleryLight_FR_0.5")));
+		TestHost.Run("tap 1 1");
+		Assert.Contains("unit FR SupplyCar SupplyCar_FR_0.0 case 0.0_Plain-Summer-0 strength 6/6 level 0 ap 4/4 facing 90\n"
+			+ "  carried FR Infantry Infantry_FR_1.1 case - strength 10/10 level 0 ap 0/3", Move(0, 0));
+		// Weight left, then the number of units
+		car.LinkedSquadron.Skills.MaxWeight = 1;
+		Assert.False(car.IsReachable(sappers));
+		car.LinkedSquadron.Skills.MaxWeight = 3;
+		TestHost.Run("tap 1 2");
+		Move(0, 0);
+		Assert.Equal(2, car.LinkedSquadron.NumGarrisonedUnits());
+		Assert.False(car.IsReachable(infantry));
+
+		TestHost.Run("tap 0 0");
+		Assert.Contains("building 0.2_Headquarters_1-Summer-0 FR Headquarters strength 8/8 garrison 3\n  garrisoned FR Infantry Infantry_FR_1.1 case -"
+			+ " strength 10/10 level 0 ap 0/3 facing 270\n  garrisoned FR Sappers Sappers_FR_1.2 case - strength 8/8 level 0 ap 0/3 facing 210\n"
+			+ "  garrisoned FR SupplyCar SupplyCar_FR_0.0 case - strength 6/6 level 0 ap 0/4", Move(0, 2));
+	}
 }
