@@ -73,7 +73,6 @@ public static partial class Prefabs
 		screen.PlayButton = Make.Button(loading, "B_Continue");
 		Make.Label(screen.PlayButton.gameObject, "Label").gameObject.AddComponent<UILocalize>();
 
-		MenuPrefab("Prefabs/GUI/Menus/BuildingMenu", "BuildingMenu").AddComponent<UIBuildingMenu>();
 		MenuPrefab("Prefabs/GUI/Menus/InfoBar", "BarInfo").AddComponent<UIUnitInfos>();
 		MenuPrefab("Prefabs/GUI/Menus/InfoMenu", "InfoUnit").AddComponent<UIExtendedUnitInfos>();
 
@@ -86,6 +85,7 @@ public static partial class Prefabs
 		Make.Label(content, "L_Name").gameObject.AddComponent<UILocalize>();
 		Make.Label(content, "L_Num");
 		Counter<UICounterSprite>(mapButton, "C_Stars", 3);
+		BuildingMenu();
 	}
 
 	/// <summary>
