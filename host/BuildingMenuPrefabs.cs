@@ -72,7 +72,8 @@ public static partial class Prefabs
 }
 
 /// <summary>
-/// Inspector wiring of a tab toggle: Show shows its content while on, and turns the other tabs off
+/// Inspector wiring of a tab toggle, as in a toggle group: Show shows its content while on, turns the
+/// other tabs off, and keeps one tab on
 /// </summary>
 public class TabContent : MonoBehaviour
 {
@@ -81,11 +82,14 @@ public class TabContent : MonoBehaviour
 	public void Show()
 	{
 		UIToggle toggle = GetComponent<UIToggle>();
+		UIToggle[] tabs = transform.parent.GetComponentsInChildren<UIToggle>();
+		if (!Array.Exists(tabs, t => t.value))
+			toggle.value = true;
 		Content.SetActive(toggle.value);
 		transform.parent.GetComponent<UIBuildingMenu>().OnToggleMenu(toggle, toggle.value);
-		foreach (UIToggle other in transform.parent.GetComponentsInChildren<UIToggle>())
+		foreach (UIToggle other in tabs)
 		{
-			if (toggle.value && other != toggle && other.GetComponent<TabContent>() != null)
+			if (toggle.value && other != toggle)
 				other.value = false;
 		}
 	}
