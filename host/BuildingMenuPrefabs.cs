@@ -33,11 +33,6 @@ public static partial class Prefabs
 		GameObject uniform = (GameObject)UnityEngine.Object.Instantiate(infantry.gameObject);
 		uniform.name = "Infantry_FR_1915";
 		infantry.NextSkin = new Squadron.Skin { SkinPrefab = uniform, AppearingYear = 1915 };
-
-		// A unit leaving a building is selected: the info bar shows it, its armor label at least
-		GameObject infoBar = Make.Prefabs["Prefabs/GUI/Menus/InfoBar"];
-		if (!Array.Exists(infoBar.GetComponentsInChildren<UILabel>(true), l => l.name.Contains("Armor")))
-			Make.Label(infoBar, "L_Armor");
 	}
 
 	/// <summary>
