@@ -77,12 +77,13 @@ public class UnitActionsTests
 			TestHost.Run("tap 1 1\nclick B_Move\nscreen"));
 		Assert.Contains("cases selected: 1.1 3.1\n", TestHost.Run("tap 3 1\nscreen"));
 		Squadron infantry = Unit("Infantry_FR_1.1");
-		TestHost.Run("press 3 1\nrelease 3 1\nwait 0.5");
+		// Held after the second press, the pointer turns the end facing toward the case under it
+		TestHost.Run("press 3 1\npress 3 2\nrelease 3 2\nwait 0.5");
 		Assert.True(infantry.IsInState<SquadronStateMove>());
 		Assert.True(CursorIn<CursorStateBasic>());
 
 		string moved = TestHost.Run("wait 3\nscreen");
-		Assert.Contains("unit FR Infantry Infantry_FR_1.1 case 3.1_Plain-Summer-0 strength 10/10 level 0 ap 1/3 facing 90\n", moved);
+		Assert.Contains("unit FR Infantry Infantry_FR_1.1 case 3.1_Plain-Summer-0 strength 10/10 level 0 ap 1/3 facing 330\n", moved);
 		Assert.DoesNotContain("cases Move", moved);
 	}
 
@@ -136,6 +137,27 @@ public class UnitActionsTests
 		Assert.Contains("Infantry_FR_1.1 case 1.1_Plain-Summer-0 strength 10/10 level 0 ap 3/3 facing 330\n", TestHost.Run("tap 1 1\nclick B_Rotate\ntap 1 2\nscreen"));
 		Assert.True(CursorIn<CursorStateBasic>());
 		Assert.Contains("Infantry_FR_1.1 case 1.1_Plain-Summer-0 strength 10/10 level 0 ap 3/3 facing 270\n", TestHost.Run("tap 1 1\nclick B_Rotate\ntap 0 1\nscreen"));
+	}
+
+	[Fact]
+	public void UnitsEnterATransportAndLeaveItFromItsMenu()
+	{
+		PlayFirstMap();
+		TestHost.Run("tap 1 1");
+		Move(0, 0);
+		// A unit that moved in has spent its points: it leaves on the next turn
+		TestHost.Run("click S_Sandglass");
+		Assert.True(HostGame.WaitFor(() => GameManager.Instance.CurrentTurn == 2, 60.0f));
+		Assert.Contains("[BuildingMenu]\n  button Tab_Manage \"MENU_MANAGE\"\n  button B_Info \"MENU_INFO\"\n  button B_Stats \"NAMESQUADRON_Infantry\"\n",
+			TestHost.Run("wait 3\ntap 0 0\nclick B_Transport\nwait 0.5\nscreen"));
+		Assert.Contains("[InfoUnit]\n  L_UnitName: NAMESQUADRON_Infantry\n", TestHost.Run("click B_Info\nwait 0.5\nscreen"));
+
+		// Out of the transport, the unit moves from its case; an unreachable case puts it back
+		Assert.Matches("cases Move: [^\n]*1\\.0", TestHost.Run("click B_Stats\nwait 0.5\nscreen"));
+		Assert.Contains("  carried FR Infantry Infantry_FR_1.1 case - strength 10/10 level 0 ap 3/3", TestHost.Run("tap 5 2\nscreen"));
+		string left = TestHost.Run("tap 0 0\nclick B_Transport\nwait 0.5\nclick B_Stats\nwait 0.5\ntap 1 0\npress 1 0\nrelease 1 0\nwait 3\nscreen");
+		Assert.Contains("unit FR SupplyCar SupplyCar_FR_0.0 case 0.0_Plain-Summer-0 strength 6/6 level 0 ap 4/4 facing 90\nunit", left);
+		Assert.Contains("unit FR Infantry Infantry_FR_1.1 case 1.0_Plain-Summer-0 strength 10/10 level 0 ap 2/3", left);
 	}
 
 	[Fact]
