@@ -33,10 +33,20 @@ public static class HostScreen
 			}
 		}
 
-		if (Camera.main != null)
+		Camera camera = Camera.main;
+		if (camera != null)
 		{
-			Vector3 position = Camera.main.transform.position;
-			text.AppendFormat(CultureInfo.InvariantCulture, "camera {0:0.00} {1:0.00} {2:0.00}\n", position.x, position.y, position.z);
+			Vector3 position = camera.transform.position;
+			text.AppendFormat(CultureInfo.InvariantCulture, "camera {0:0.00} {1:0.00} {2:0.00}", position.x, position.y, position.z);
+			// The lights beside it and its image effects, as the options switch them
+			foreach (Light light in camera.transform.parent != null ? camera.transform.parent.GetComponentsInChildren<Light>(true) : new Light[0])
+				text.Append(" ").Append(light.name).Append(light.gameObject.activeSelf ? " on" : " off");
+			foreach (Behaviour effect in new Behaviour[] { camera.GetComponent<SSAOEffect>(), camera.GetComponent<AntialiasingAsPostEffect>() })
+			{
+				if (effect != null)
+					text.Append(" ").Append(effect.GetType().Name).Append(effect.enabled ? " on" : " off");
+			}
+			text.Append("\n");
 		}
 		return text.ToString();
 	}

@@ -39,6 +39,7 @@ public static partial class Prefabs
 			Make.Label(infos, "L_Score");
 		}
 		Make.Button(gameHud, "B_Pause", "MENU_PAUSE");
+		HudWidgets(gameHud);
 		CursorSelection cursor = Make.Child<CursorSelection>(gameHud, "Cursor");
 		cursor.RotateHexagonPrefab = new GameObject("RotateHexagon");
 		cursor.RotateHexagonPrefab.AddComponent<MeshRenderer>();
@@ -54,6 +55,7 @@ public static partial class Prefabs
 		Make.Button(navigation.gameObject, "L_Save", "MENU_SAVE");
 		Make.Button(navigation.gameObject, "B_Tutorial", "MENU_TUTORIAL");
 		Make.Button(navigation.gameObject, "B_MainMenu", "MENU_MAINMENU").gameObject.AddComponent<UIPauseMainMenuButton>();
+		PauseOptions(navigation);
 		GameObject tutorial = Make.Child(navigation.MenuContainer, "C_Tutorial");
 		SlideIn(tutorial, new Vector3(2000.0f, 0.0f, 0.0f), Vector3.zero);
 		tutorial.AddComponent<UIDeselectableMenu>();

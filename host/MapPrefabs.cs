@@ -21,9 +21,7 @@ public static partial class Prefabs
 	{
 		foreach (string season in Enum.GetNames(typeof(GameManager.eCaseSeason)))
 		{
-			GameObject camera = Make.Child(Make.Prefab("Prefabs/Camera/Map_" + season), "Camera");
-			camera.AddComponent<Camera>();
-			camera.AddComponent<CameraController>().FieldOfViewSettings = new CameraController.PerspectiveInformations();
+			MapCamera(Make.Prefab("Prefabs/Camera/Map_" + season));
 			for (int skin = 0; skin < 4; ++skin)
 				CaseObject(Make.Prefab("Prefabs/Cases/Plain/Plain-" + season + "-" + skin), Case.eType.Plain);
 			foreach (string trench in new[] { "TrenchHole", "TrenchEnd" })

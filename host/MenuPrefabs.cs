@@ -112,6 +112,8 @@ public static partial class Prefabs
 		markerPos.transform.localPosition = new Vector3(0, -40, 0);
 		credits.AddComponent<UIMenuButtonCustomPos>().SelectMenuPos = markerPos.transform;
 
+		// The offer of the full version, gone from the full version at once
+		Make.Button(menu, "B_FullVersion", "MENU_FULLVERSION").gameObject.AddComponent<FreemiumObject>();
 		UIButton quit = Make.Button(menu, "B_Quit", "Quit");
 		quit.transform.localPosition = new Vector3(-500, -300, 0);
 		EventDelegate.Add(quit.onClick, quit.gameObject.AddComponent<UIQuitButton>().QuitApplication);

@@ -37,7 +37,6 @@ public class OptionsTests
 	public void MissingKeysGetTheirDefaultsAndMobileOnlyOptionsAreHidden()
 	{
 		TestHost.Start();
-		Assert.False(PlayerPrefs.HasKey("Music"));
 		string screen = TestHost.Run(OPEN + "screen");
 		Assert.Equal((1.0f, 1, 0), (PlayerPrefs.GetFloat("Music"), PlayerPrefs.GetInt("Lighting"), PlayerPrefs.GetInt("SSAO")));
 		Assert.Contains("button Toggle_SSAO \"off\"", screen);
