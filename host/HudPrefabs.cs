@@ -75,7 +75,6 @@ public static partial class Prefabs
 		screen.PlayButton = Make.Button(loading, "B_Continue");
 		Make.Label(screen.PlayButton.gameObject, "Label").gameObject.AddComponent<UILocalize>();
 
-		MenuPrefab("Prefabs/GUI/Menus/BuildingMenu", "BuildingMenu").AddComponent<UIBuildingMenu>();
 		UnitInfos(MenuPrefab("Prefabs/GUI/Menus/InfoBar", "BarInfo").AddComponent<UIUnitInfos>());
 		UnitInfos(MenuPrefab("Prefabs/GUI/Menus/InfoMenu", "InfoUnit").AddComponent<UIExtendedUnitInfos>());
 
@@ -88,6 +87,7 @@ public static partial class Prefabs
 		Make.Label(content, "L_Name").gameObject.AddComponent<UILocalize>();
 		Make.Label(content, "L_Num");
 		Counter<UICounterSprite>(mapButton, "C_Stars", 3);
+		BuildingMenu();
 	}
 
 	/// <summary>
