@@ -103,6 +103,7 @@ public static partial class Prefabs
 		panels.transform.Find("C_Load").gameObject.AddComponent<UIDeselectableMenu>();
 		panels.transform.Find("C_Options").gameObject.AddComponent<UIDeselectableMenu>();
 		FillOptionsPanel(panels.transform.Find("C_Options").gameObject);
+		FillMultiplayerPanel(panels.transform.Find("C_Multiplayer").gameObject);
 
 		// Credits: the scroller restarts each time the panel opens; the marker goes under the button
 		Make.Child<UITimedSlider>(panels.transform.Find("C_Credits").gameObject, "Slider_Credits");

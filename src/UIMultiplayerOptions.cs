@@ -66,8 +66,10 @@ public class UIMultiplayerOptions : MonoBehaviour {
 	{
 		int id;
 		// The player number is the first '1' or '2' found in the label's object name. For example,
-		// "Name_P2" gives 2. Label names must not contain the other digit earlier in the name.
-		if(int.TryParse(_nameLabel.name.Substring(_nameLabel.name.IndexOfAny(new char[]{'1', '2'}), 1), out id) == false) return;
+		// "Name_P2" gives 2; a name without either is ignored. Label names must not contain the other
+		// digit earlier in the name.
+		int index = _nameLabel.name.IndexOfAny(new char[]{'1', '2'});
+		if(index < 0 || int.TryParse(_nameLabel.name.Substring(index, 1), out id) == false) return;
 
 		Debug.LogWarning("Player name entered " + id + " => " + _nameLabel.text);
 		// Player 1 or 2 maps to list slot 0 or 1.
