@@ -19,6 +19,7 @@ public static partial class Prefabs
 		options.PlayButton = Make.Button(_Panel, "B_Play", "MENU_PLAY");
 		maps.AddComponent<UIMapScrollView>().IsMulti = true;
 		Make.Child<UITable>(maps, "Table");
+		// Added last: the options wake (play disabled) before the list hides itself until opened
 		PlayTweenOnEnable list = maps.AddComponent<PlayTweenOnEnable>();
 		EventDelegate.Add(_Panel.transform.parent.parent.Find("Navigation/B_Multiplayer").GetComponent<UIButton>().onClick, list.Enable);
 
