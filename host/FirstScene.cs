@@ -12,5 +12,6 @@ public static class FirstScene
 
 		new GameObject("StartAppManager").AddComponent<StartAppManager>();
 		new GameObject("MapLoader").AddComponent<MapLoader>();
+		new GameObject("SaveManager").AddComponent<SaveManager>();
 	}
 }

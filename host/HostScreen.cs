@@ -93,6 +93,13 @@ public static class HostScreen
 			if (!button.isEnabled)
 				_Text.Append(" (disabled)");
 			_Text.Append("\n");
+			// A button's info block (a save slot's map, date, turn and players)
+			Transform infos = button.transform.Find("C_Infos");
+			foreach (UILabel info in infos != null ? infos.GetComponentsInChildren<UILabel>(false) : new UILabel[0])
+			{
+				if (info != label)
+					_Text.Append("    ").Append(info.name).Append(": ").Append(info.text).Append("\n");
+			}
 		}
 	}
 }

@@ -59,6 +59,7 @@ public static partial class Prefabs
 		tutorial.AddComponent<UIDeselectableMenu>();
 		Make.Label(tutorial, "L_Tutorial", "TUTORIAL_TEXT");
 		EventDelegate.Add(Make.Button(tutorial, "B_QuitTutorial", "MENU_QUIT").onClick, tutorial.AddComponent<UITutorialMenu>().OnQuitTutorial);
+		AddSavePanel(navigation.MenuContainer);
 
 		GameObject loading = MenuPrefab("Prefabs/GUI/Menus/LoadingScreen", "LoadingScreen");
 		UILoadingScreen screen = loading.AddComponent<UILoadingScreen>();

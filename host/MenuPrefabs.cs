@@ -101,6 +101,7 @@ public static partial class Prefabs
 		}
 		FillCampaignPanel(panels.transform.Find("C_Campaign").gameObject);
 		panels.transform.Find("C_Load").gameObject.AddComponent<UIDeselectableMenu>();
+		AddLoadSlots(panels.transform.Find("C_Load").gameObject, navigation);
 		panels.transform.Find("C_Options").gameObject.AddComponent<UIDeselectableMenu>();
 		FillOptionsPanel(panels.transform.Find("C_Options").gameObject);
 

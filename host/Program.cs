@@ -27,6 +27,8 @@ public static class Program
 			HostGame.WaitFor(() => MenuManager.HasMainMenu && MenuManager.MainMenu.activeInHierarchy, 60.0f);
 			Console.Write(HostGame.Execute("screen"));
 		}
+		// As the player writes the preferences when the app quits
+		UnityEngine.PlayerPrefs.Save();
 		return 0;
 	}
 }

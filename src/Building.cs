@@ -135,9 +135,15 @@ public class Building : MonoBehaviour, ISaveInfo< BuildingSave >, IGarrison, IEn
 
 	public void Load( BuildingSave _BuildingSave )
 	{
+		// A building taken since the map began is filed again under its saved owner, with its income, as Capture does
+		bool tTaken = InstInformations.IsOwned != _BuildingSave.IsOwned || InstInformations.Owner != _BuildingSave.Owner;
+		if( tTaken )
+			BuildingsManager.Instance.RemoveBuilding( this );
 		InstInformations.IsOwned = _BuildingSave.IsOwned;
 		InstInformations.Owner = _BuildingSave.Owner;
 		CurrentStrength = _BuildingSave.Strength;
+		if( tTaken )
+			BuildingsManager.Instance.AddBuilding( this );
 
 		// Only ownership and strength come from the save. The garrison is emptied here and must be
 		// refilled by the caller.

@@ -121,6 +121,9 @@ public class GameManager : MonoBehaviour
 
     private bool m_IsInitialized = false;
 
+    // A loaded game starts again in its saved turn, whose income was paid before the save
+    private bool m_IsResumingSavedTurn = false;
+
     void Awake()
     {
         CurrentTurn = 0;
@@ -192,6 +195,7 @@ public class GameManager : MonoBehaviour
         Player1.Load(_GameSaved.Player1);
         Player2.Load(_GameSaved.Player2);
         CurrentTurn   = _GameSaved.CurrentTurn;
+        m_IsResumingSavedTurn = true;
 
         if (_GameSaved.CurrentPlayerName == _GameSaved.P1Name)
         {
@@ -356,7 +360,9 @@ public class GameManager : MonoBehaviour
         //First all the cases
         Map.Instance.UnselectAll();
 
-        BuildingsManager.Instance.IncomePayment(CurrentPlayer);
+        if (!m_IsResumingSavedTurn)
+            BuildingsManager.Instance.IncomePayment(CurrentPlayer);
+        m_IsResumingSavedTurn = false;
 
         //Then launch new turn for each user, Running the HUD
         HudManager.Instance.LaunchNextTurn(CurrentPlayer.Side);
