@@ -27,7 +27,7 @@ public static class Program
 			HostGame.WaitFor(() => MenuManager.HasMainMenu && MenuManager.MainMenu.activeInHierarchy, 60.0f);
 			Console.Write(HostGame.Execute("screen"));
 		}
-		// As the player writes the preferences when the app quits
+		// The player writes the preferences to disk when the app ends, as Unity does
 		UnityEngine.PlayerPrefs.Save();
 		return 0;
 	}
