@@ -19,7 +19,7 @@ public class SaveLoadTests
 		TestHost.Run("wait 7\n" + _OpenMap + "\nwait 8\nclick B_Continue\nwait 1\nclick B_QuitTutorial\nwait 2"
 			+ "\ntap 1 2\nclick B_Move\ntap 0 2\ntap 0 2\nwait 3\ntap 1 1\nclick B_Move\ntap 3 1\ntap 3 1\nwait 3\nclick S_Sandglass");
 		Assert.True(HostGame.WaitFor(() => GameManager.Instance.CurrentTurn == 2, 60.0f));
-		// Attacks are not played from the host yet: three fights lost through the game's own code (level 1, strength 4)
+		// The player's attacks are not played from the host yet: three fights lost through the game's own code (level 1, strength 4)
 		Squadron infantry = SquadronsManager.Instance.GetComponentsInChildren<Squadron>().First(s => s.name == "Infantry_FR_1.3");
 		for (int i = 0; i < 3; ++i)
 			infantry.EndAttack(true, 2);
