@@ -39,6 +39,7 @@ public static partial class Prefabs
 			Make.Label(infos, "L_Score");
 		}
 		Make.Button(gameHud, "B_Pause", "MENU_PAUSE");
+		HudWidgets(gameHud);
 		CursorSelection cursor = Make.Child<CursorSelection>(gameHud, "Cursor");
 		cursor.RotateHexagonPrefab = new GameObject("RotateHexagon");
 		cursor.RotateHexagonPrefab.AddComponent<MeshRenderer>();
@@ -54,6 +55,7 @@ public static partial class Prefabs
 		Make.Button(navigation.gameObject, "L_Save", "MENU_SAVE");
 		Make.Button(navigation.gameObject, "B_Tutorial", "MENU_TUTORIAL");
 		Make.Button(navigation.gameObject, "B_MainMenu", "MENU_MAINMENU").gameObject.AddComponent<UIPauseMainMenuButton>();
+		PauseOptions(navigation);
 		GameObject tutorial = Make.Child(navigation.MenuContainer, "C_Tutorial");
 		SlideIn(tutorial, new Vector3(2000.0f, 0.0f, 0.0f), Vector3.zero);
 		tutorial.AddComponent<UIDeselectableMenu>();
@@ -74,7 +76,6 @@ public static partial class Prefabs
 		screen.PlayButton = Make.Button(loading, "B_Continue");
 		Make.Label(screen.PlayButton.gameObject, "Label").gameObject.AddComponent<UILocalize>();
 
-		MenuPrefab("Prefabs/GUI/Menus/BuildingMenu", "BuildingMenu").AddComponent<UIBuildingMenu>();
 		UnitInfos(MenuPrefab("Prefabs/GUI/Menus/InfoBar", "BarInfo").AddComponent<UIUnitInfos>());
 		UnitInfos(MenuPrefab("Prefabs/GUI/Menus/InfoMenu", "InfoUnit").AddComponent<UIExtendedUnitInfos>());
 
@@ -87,6 +88,7 @@ public static partial class Prefabs
 		Make.Label(content, "L_Name").gameObject.AddComponent<UILocalize>();
 		Make.Label(content, "L_Num");
 		Counter<UICounterSprite>(mapButton, "C_Stars", 3);
+		BuildingMenu();
 	}
 
 	/// <summary>
