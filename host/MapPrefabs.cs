@@ -64,7 +64,8 @@ public static partial class Prefabs
 	}
 
 	/// <summary>
-	/// A map case on the Map layer, its collider the size of a hexagon, reached by rays cast down onto the map
+	/// A map case on the Map layer, its collider the size of a hexagon, reached by rays cast down onto the map; entering
+	/// it costs 1 action point, 2 in a forest
 	/// </summary>
 	static Case CaseObject(GameObject _Object, Case.eType _Type)
 	{
@@ -72,6 +73,7 @@ public static partial class Prefabs
 		_Object.AddComponent<BoxCollider>().size = new Vector3(1.0f, 0.1f, HexagonHelper.Z_TILED_TO_GLOBAL);
 		Case caze = _Object.AddComponent<Case>();
 		caze.Type = _Type;
+		caze.MoveModifier = _Type == Case.eType.Forest ? 2 : 1;
 		return caze;
 	}
 

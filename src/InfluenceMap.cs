@@ -193,17 +193,17 @@ public class InfluenceMap
 			}
 		}
 
-		// Two sweeps, forward then backward, spread influence in both directions; each sweep
-		// depends on cells already updated in the same order.
-		for (int x = 0; x < Map.Instance.SizeX; ++x)
-			for (int z = 0; z < Map.Instance.SizeZ; ++z)
+		// Two sweeps, forward then backward, row by row so that each case reads neighbours already
+		// updated in the same sweep, spread influence in both directions.
+		for (int z = 0; z < Map.Instance.SizeZ; ++z)
+			for (int x = 0; x < Map.Instance.SizeX; ++x)
 			{
 				SetInfluenceForPlayerAt(0, x, z, ComputeInfluenceForPlayerAt(0, x, z, -1));
 				SetInfluenceForPlayerAt(1, x, z, ComputeInfluenceForPlayerAt(1, x, z, -1));
 			}
 
-		for (int x = Map.Instance.SizeX - 1; x >= 0; --x)
-			for (int z = Map.Instance.SizeZ - 1; z >= 0; --z)
+		for (int z = Map.Instance.SizeZ - 1; z >= 0; --z)
+			for (int x = Map.Instance.SizeX - 1; x >= 0; --x)
 			{
 				SetInfluenceForPlayerAt(0, x, z, ComputeInfluenceForPlayerAt(0, x, z, 1));
 				SetInfluenceForPlayerAt(1, x, z, ComputeInfluenceForPlayerAt(1, x, z, 1));
