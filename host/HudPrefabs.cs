@@ -39,6 +39,7 @@ public static partial class Prefabs
 			Make.Label(infos, "L_Score");
 		}
 		Make.Button(gameHud, "B_Pause", "MENU_PAUSE");
+		HudWidgets(gameHud);
 		CursorSelection cursor = Make.Child<CursorSelection>(gameHud, "Cursor");
 		cursor.RotateHexagonPrefab = new GameObject("RotateHexagon");
 		cursor.RotateHexagonPrefab.AddComponent<MeshRenderer>();
@@ -54,6 +55,7 @@ public static partial class Prefabs
 		Make.Button(navigation.gameObject, "L_Save", "MENU_SAVE");
 		Make.Button(navigation.gameObject, "B_Tutorial", "MENU_TUTORIAL");
 		Make.Button(navigation.gameObject, "B_MainMenu", "MENU_MAINMENU").gameObject.AddComponent<UIPauseMainMenuButton>();
+		PauseOptions(navigation);
 		GameObject tutorial = Make.Child(navigation.MenuContainer, "C_Tutorial");
 		SlideIn(tutorial, new Vector3(2000.0f, 0.0f, 0.0f), Vector3.zero);
 		tutorial.AddComponent<UIDeselectableMenu>();
@@ -73,9 +75,8 @@ public static partial class Prefabs
 		screen.PlayButton = Make.Button(loading, "B_Continue");
 		Make.Label(screen.PlayButton.gameObject, "Label").gameObject.AddComponent<UILocalize>();
 
-		MenuPrefab("Prefabs/GUI/Menus/BuildingMenu", "BuildingMenu").AddComponent<UIBuildingMenu>();
-		MenuPrefab("Prefabs/GUI/Menus/InfoBar", "BarInfo").AddComponent<UIUnitInfos>();
-		MenuPrefab("Prefabs/GUI/Menus/InfoMenu", "InfoUnit").AddComponent<UIExtendedUnitInfos>();
+		UnitInfos(MenuPrefab("Prefabs/GUI/Menus/InfoBar", "BarInfo").AddComponent<UIUnitInfos>());
+		UnitInfos(MenuPrefab("Prefabs/GUI/Menus/InfoMenu", "InfoUnit").AddComponent<UIExtendedUnitInfos>());
 
 		GameObject mapButton = Make.Prefab("Prefabs/GUI/NGUI_Tools/C_Map_Button");
 		mapButton.AddComponent<UIButton>();
@@ -86,6 +87,7 @@ public static partial class Prefabs
 		Make.Label(content, "L_Name").gameObject.AddComponent<UILocalize>();
 		Make.Label(content, "L_Num");
 		Counter<UICounterSprite>(mapButton, "C_Stars", 3);
+		BuildingMenu();
 	}
 
 	/// <summary>
@@ -97,6 +99,17 @@ public static partial class Prefabs
 		EngineHost.RegisterPrefab(_Path, menu);
 		Make.Prefabs[_Path] = menu;
 		return menu;
+	}
+
+	/// <summary>
+	/// A unit's name, level, attack values by movement type and armor
+	/// </summary>
+	static void UnitInfos(UIUnitInfos _Infos)
+	{
+		Make.Label(_Infos.gameObject, "L_UnitName").gameObject.AddComponent<UILocalize>();
+		MultiState(_Infos.gameObject, "S_Lvl", "Lvl_0", "Lvl_1", "Lvl_2", "Lvl_3", "Lvl_4", "Lvl_5", "Lvl_6", "Lvl_7", "Lvl_8");
+		foreach (string value in new[] { "L_Ground", "L_Air", "L_Sea", "L_Armor" })
+			Make.Label(_Infos.gameObject, value);
 	}
 
 	/// <summary>
