@@ -11,7 +11,7 @@ public class SaveLoadTests
 
 	/// <summary>
 	/// Opens the first French map and plays turn 1 (the sappers into the headquarters, an infantry forward), lets the
-	/// computer play, hurts an infantry in turn 2 and saves into slot 1; returns the data folder and the game as saved
+	/// computer play, hurts the artillery in turn 2 and saves into slot 1; returns the data folder and the game as saved
 	/// </summary>
 	static string PlayAndSave(string _OpenMap, out string _Game)
 	{
@@ -19,12 +19,12 @@ public class SaveLoadTests
 		TestHost.Run("wait 7\n" + _OpenMap + "\nwait 8\nclick B_Continue\nwait 1\nclick B_QuitTutorial\nwait 2"
 			+ "\ntap 1 2\nclick B_Move\ntap 0 2\ntap 0 2\nwait 3\ntap 1 1\nclick B_Move\ntap 3 1\ntap 3 1\nwait 3\nclick S_Sandglass");
 		Assert.True(HostGame.WaitFor(() => GameManager.Instance.CurrentTurn == 2, 60.0f));
-		// The player's attacks are not played from the host yet: three fights lost through the game's own code (level 1, strength 4)
-		Squadron infantry = SquadronsManager.Instance.GetComponentsInChildren<Squadron>().First(s => s.name == "Infantry_FR_1.3");
+		// Three fights lost through the game's own code (level 1, strength 2)
+		Squadron artillery = SquadronsManager.Instance.GetComponentsInChildren<Squadron>().First(s => s.name == "ArtilleryLight_FR_0.5");
 		for (int i = 0; i < 3; ++i)
-			infantry.EndAttack(true, 2);
+			artillery.EndAttack(true, 2);
 		_Game = Game(TestHost.Run("wait 12\nscreen"));
-		Assert.Contains("unit FR Infantry case 1.3_Plain-Summer-0 strength 4/10 level 1 ap 3/3", _Game);
+		Assert.Contains("unit FR ArtilleryLight case 0.5_Plain-Summer-0 strength 2/8 level 1 ap 2/2", _Game);
 		Assert.Matches(@"building 0.2_Headquarters_1-Summer-0 FR Headquarters strength \d/8 garrison 1 /   garrisoned FR Sappers", _Game);
 		Assert.Contains("L_Text: POPUP_SAVING_SUCCESS", TestHost.Run(SAVE_INTO_SLOT_1 + "\nscreen"));
 		// The app ends, keeping its preferences
