@@ -34,10 +34,20 @@ public static class HostScreen
 			PrintCases(text);
 		}
 
-		if (Camera.main != null)
+		Camera camera = Camera.main;
+		if (camera != null)
 		{
-			Vector3 position = Camera.main.transform.position;
-			text.AppendFormat(CultureInfo.InvariantCulture, "camera {0:0.00} {1:0.00} {2:0.00}\n", position.x, position.y, position.z);
+			Vector3 position = camera.transform.position;
+			text.AppendFormat(CultureInfo.InvariantCulture, "camera {0:0.00} {1:0.00} {2:0.00}", position.x, position.y, position.z);
+			// The lights beside it and its image effects, as the options switch them
+			foreach (Light light in camera.transform.parent != null ? camera.transform.parent.GetComponentsInChildren<Light>(true) : new Light[0])
+				text.Append(" ").Append(light.name).Append(light.gameObject.activeSelf ? " on" : " off");
+			foreach (Behaviour effect in new Behaviour[] { camera.GetComponent<SSAOEffect>(), camera.GetComponent<AntialiasingAsPostEffect>() })
+			{
+				if (effect != null)
+					text.Append(" ").Append(effect.GetType().Name).Append(effect.enabled ? " on" : " off");
+			}
+			text.Append("\n");
 		}
 		return text.ToString();
 	}
@@ -46,11 +56,13 @@ public static class HostScreen
 	{
 		if (!_Squadron.gameObject.activeInHierarchy && _Kind == "unit")
 			return;
-		_Text.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} {3} case {4} strength {5}/{6} level {7} ap {8}/{9} facing {10:0}\n", _Kind,
+		_Text.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} {3} case {4} strength {5}/{6} level {7} ap {8}/{9}\n", _Kind,
 			_Squadron.Informations.Country, _Squadron.Informations.Type, _Squadron.name,
 			_Squadron.LinkedCase != null ? _Squadron.LinkedCase.name : "-",
 			_Squadron.CurrentStrength, _Squadron.Skills.Strength, _Squadron.Level,
-			_Squadron.CurrentActionPoints, _Squadron.TotalActionPoints, _Squadron.transform.localEulerAngles.y);
+			_Squadron.CurrentActionPoints, _Squadron.TotalActionPoints);
+		if (_Kind == "unit")
+			_Text.AppendFormat(CultureInfo.InvariantCulture, "  facing {0:0}\n", _Squadron.transform.localEulerAngles.y);
 		foreach (Squadron carried in _Squadron)
 			PrintSquadron(_Text, carried, "  carried");
 	}
@@ -107,6 +119,13 @@ public static class HostScreen
 			if (!button.isEnabled)
 				_Text.Append(" (disabled)");
 			_Text.Append("\n");
+			// A button's info block (a save slot's map, date, turn and players)
+			Transform infos = button.transform.Find("C_Infos");
+			foreach (UILabel info in infos != null ? infos.GetComponentsInChildren<UILabel>(false) : new UILabel[0])
+			{
+				if (info != label)
+					_Text.Append("    ").Append(info.name).Append(": ").Append(info.text).Append("\n");
+			}
 		}
 	}
 }

@@ -83,7 +83,7 @@ public class UnitActionsTests
 		Assert.True(CursorIn<CursorStateBasic>());
 
 		string moved = TestHost.Run("wait 3\nscreen");
-		Assert.Contains("unit FR Infantry Infantry_FR_1.1 case 3.1_Plain-Summer-0 strength 10/10 level 0 ap 1/3 facing 330\n", moved);
+		Assert.Contains("unit FR Infantry Infantry_FR_1.1 case 3.1_Plain-Summer-0 strength 10/10 level 0 ap 1/3\n  facing 330\n", moved);
 		Assert.DoesNotContain("cases Move", moved);
 	}
 
@@ -134,9 +134,9 @@ public class UnitActionsTests
 	public void RotateTurnsTheUnitToTheTappedNeighbour()
 	{
 		PlayFirstMap();
-		Assert.Contains("Infantry_FR_1.1 case 1.1_Plain-Summer-0 strength 10/10 level 0 ap 3/3 facing 330\n", TestHost.Run("tap 1 1\nclick B_Rotate\ntap 1 2\nscreen"));
+		Assert.Contains("Infantry_FR_1.1 case 1.1_Plain-Summer-0 strength 10/10 level 0 ap 3/3\n  facing 330\n", TestHost.Run("tap 1 1\nclick B_Rotate\ntap 1 2\nscreen"));
 		Assert.True(CursorIn<CursorStateBasic>());
-		Assert.Contains("Infantry_FR_1.1 case 1.1_Plain-Summer-0 strength 10/10 level 0 ap 3/3 facing 270\n", TestHost.Run("tap 1 1\nclick B_Rotate\ntap 0 1\nscreen"));
+		Assert.Contains("Infantry_FR_1.1 case 1.1_Plain-Summer-0 strength 10/10 level 0 ap 3/3\n  facing 270\n", TestHost.Run("tap 1 1\nclick B_Rotate\ntap 0 1\nscreen"));
 	}
 
 	[Fact]
@@ -156,7 +156,7 @@ public class UnitActionsTests
 		Assert.Matches("cases Move: [^\n]*1\\.0", TestHost.Run("click B_Stats\nwait 0.5\nscreen"));
 		Assert.Contains("  carried FR Infantry Infantry_FR_1.1 case - strength 10/10 level 0 ap 3/3", TestHost.Run("tap 5 2\nscreen"));
 		string left = TestHost.Run("tap 0 0\nclick B_Transport\nwait 0.5\nclick B_Stats\nwait 0.5\ntap 1 0\npress 1 0\nrelease 1 0\nwait 3\nscreen");
-		Assert.Contains("unit FR SupplyCar SupplyCar_FR_0.0 case 0.0_Plain-Summer-0 strength 6/6 level 0 ap 4/4 facing 90\nunit", left);
+		Assert.Contains("unit FR SupplyCar SupplyCar_FR_0.0 case 0.0_Plain-Summer-0 strength 6/6 level 0 ap 4/4\n  facing 90\nunit", left);
 		Assert.Contains("unit FR Infantry Infantry_FR_1.1 case 1.0_Plain-Summer-0 strength 10/10 level 0 ap 2/3", left);
 	}
 
@@ -168,7 +168,7 @@ public class UnitActionsTests
 		Squadron sappers = Unit("Sappers_FR_1.2"), infantry = Unit("Infantry_FR_1.3");
 		Assert.False(car.IsReachable(Unit("ArtilleryLight_FR_0.5")));
 		TestHost.Run("tap 1 1");
-		Assert.Contains("unit FR SupplyCar SupplyCar_FR_0.0 case 0.0_Plain-Summer-0 strength 6/6 level 0 ap 4/4 facing 90\n"
+		Assert.Contains("unit FR SupplyCar SupplyCar_FR_0.0 case 0.0_Plain-Summer-0 strength 6/6 level 0 ap 4/4\n  facing 90\n"
 			+ "  carried FR Infantry Infantry_FR_1.1 case - strength 10/10 level 0 ap 0/3", Move(0, 0));
 		// Weight left, then the number of units
 		car.LinkedSquadron.Skills.MaxWeight = 1;
@@ -181,7 +181,7 @@ public class UnitActionsTests
 
 		TestHost.Run("tap 0 0");
 		Assert.Contains("building 0.2_Headquarters_1-Summer-0 FR Headquarters strength 8/8 garrison 3\n  garrisoned FR Infantry Infantry_FR_1.1 case -"
-			+ " strength 10/10 level 0 ap 0/3 facing 270\n  garrisoned FR Sappers Sappers_FR_1.2 case - strength 8/8 level 0 ap 0/3 facing 210\n"
+			+ " strength 10/10 level 0 ap 0/3\n  garrisoned FR Sappers Sappers_FR_1.2 case - strength 8/8 level 0 ap 0/3\n"
 			+ "  garrisoned FR SupplyCar SupplyCar_FR_0.0 case - strength 6/6 level 0 ap 0/4", Move(0, 2));
 	}
 }
