@@ -61,17 +61,18 @@ public class SquadronSave
 		m_Type = _From.Informations.Type;
 		m_Country = _From.Informations.Country;
 
-		// A squadron with no LinkedCase keeps the zero position and the all-zero rotation.
+		// A squadron with no LinkedCase keeps the zero position and the all-zero rotation; a placed one
+		// keeps its case's position and its own facing.
 		if (_From.LinkedCase != null)
 		{
 			m_PositionX = _From.LinkedCase.transform.position.x;
 			m_PositionY = _From.LinkedCase.transform.position.y;
 			m_PositionZ = _From.LinkedCase.transform.position.z;
 			
-			m_RotationX = _From.LinkedCase.transform.rotation.x;
-			m_RotationY = _From.LinkedCase.transform.rotation.y;
-			m_RotationZ = _From.LinkedCase.transform.rotation.z;
-			m_RotationW = _From.LinkedCase.transform.rotation.w;
+			m_RotationX = _From.transform.rotation.x;
+			m_RotationY = _From.transform.rotation.y;
+			m_RotationZ = _From.transform.rotation.z;
+			m_RotationW = _From.transform.rotation.w;
 		}
 
 		m_Strength = _From.CurrentStrength;

@@ -39,7 +39,7 @@ public class SaveLoadTests
 	static string Game(string _Screen)
 	{
 		string hud = Regex.Match(_Screen, @"L_Tour(.|\n)*?L_Score.*\n(.*\n){3}").Value;
-		var objects = Regex.Matches(_Screen, @"(unit|building) .*(\n  garrisoned .*)*").Cast<Match>()
+		var objects = Regex.Matches(_Screen, @"(unit|building) .*(\n  (garrisoned|facing) .*)*").Cast<Match>()
 			.Select(m => Regex.Replace(m.Value.Replace("\n", " / "), @"(unit|garrisoned) (\w+) (\w+) \S+", "$1 $2 $3")).OrderBy(s => s);
 		return hud + string.Join("\n", objects);
 	}
