@@ -31,6 +31,12 @@ public static class HostScreen
 				foreach (Squadron squadron in building)
 					PrintSquadron(text, squadron, "  garrisoned");
 			}
+			// The highlighted cases of the cursor's states (reach, targets), by colour
+			foreach (var type in Object.FindObjectsOfType<CaseSelection>().Where(s => System.Enum.IsDefined(typeof(CaseSelection.eHexagonType), s.renderer.material.name))
+				.GroupBy(s => s.renderer.material.name, s => s.transform.parent.name.Split('_')[0]).OrderBy(g => g.Key))
+				text.Append("highlight ").Append(type.Key).Append(": ").Append(string.Join(" ", type.OrderBy(c => c))).Append("\n");
+			foreach (Case trench in Map.Instance.GetComponentsInChildren<Case>().Where(c => c.Type == Case.eType.Trench))
+				text.Append("trench ").Append(trench.name).Append("\n");
 		}
 
 		if (Camera.main != null)

@@ -1530,7 +1530,7 @@ public class Squadron : FSM<Squadron>, IEnumerable<Squadron>, ISaveInfo<Squadron
                 {
                     ChangeState<SquadronStateRepair>().Setup(BuildingToAttack);
                 }
-                if (CaseToAttack)
+                else if (CaseToAttack)
                 {
                     ChangeState<SquadronStateDig>().Setup(CaseToAttack);
                 }

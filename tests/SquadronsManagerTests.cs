@@ -17,7 +17,7 @@ public class SquadronsManagerTests
 		TestHost.Run("wait 7\nclick B_Continue\nwait 0.5");
 	}
 
-	static Squadron Unit(string _Name)
+	internal static Squadron Unit(string _Name)
 	{
 		return GameObject.FindObjectsOfType<Squadron>().First(s => s.name == _Name);
 	}
@@ -25,7 +25,7 @@ public class SquadronsManagerTests
 	/// <summary>
 	/// A unit of that prefab put on the case X.Z, facing that angle
 	/// </summary>
-	static Squadron Place(string _Prefab, Squadron.eCountry _Country, int _X, int _Z, float _Angle = 90.0f)
+	internal static Squadron Place(string _Prefab, Squadron.eCountry _Country, int _X, int _Z, float _Angle = 90.0f)
 	{
 		GameObject unit = Manager.CreateSquadron(Make.Prefabs["Prefabs/Squadrons/" + _Prefab], _Country);
 		unit.transform.position = HostGame.FindCase(_X + "." + _Z).transform.position;
