@@ -40,4 +40,31 @@ public class CombatTests : IDisposable
 		// The dead unit sinks, then leaves the map
 		Assert.DoesNotContain("Infantry_DE_4.3", TestHost.Run("wait 11\nscreen"));
 	}
+
+	[Fact]
+	public void RepairUnitRepairsAHurtOwnBuildingAtTheEnd()
+	{
+		PlayFirstMap();
+		// An enemy hit of 20 against armor 5: 8 - (1 + 20 / 5) = 3
+		HostGame.FindCase("0.2").GetComponent<Building>().SetupDefense(20, 0);
+		Assert.Contains("button B_Repair \"MENU_REPAIR\"\n", TestHost.Run("tap 1 2\nscreen"));
+		Assert.Contains("highlight AttackValid: 0.1 0.2 0.3 2.2\n", TestHost.Run("click B_Repair\nscreen"));
+
+		Assert.Contains("FR Headquarters strength 3/8", TestHost.Run("tap 0 2\ntap 0 2\nwait 1\nscreen"));
+		string repaired = TestHost.Run("wait 3\nscreen");
+		Assert.Contains("FR Headquarters strength 4/8", repaired);
+		Assert.DoesNotContain("trench", repaired);
+	}
+
+	[Fact]
+	public void RepairUnitDigsAPlainCaseThenFillsTheTrench()
+	{
+		PlayFirstMap();
+		Assert.Contains("trench 2.2_TrenchHole-Summer-0\n", TestHost.Run("tap 1 2\nclick B_Repair\ntap 2 2\ntap 2 2\nwait 4\nscreen"));
+
+		// One action a turn: filled back in the next one, on a plain case of any skin
+		Unit("Sappers_FR_1.2").ResetActionPoints();
+		Assert.DoesNotContain("trench", TestHost.Run("tap 1 2\nclick B_Repair\ntap 2 2\ntap 2 2\nwait 4\nscreen"));
+		Assert.StartsWith("2.2_Plain-Summer-", HostGame.FindCase("2.2").name);
+	}
 }
