@@ -101,8 +101,10 @@ public static partial class Prefabs
 		}
 		FillCampaignPanel(panels.transform.Find("C_Campaign").gameObject);
 		panels.transform.Find("C_Load").gameObject.AddComponent<UIDeselectableMenu>();
+		AddLoadSlots(panels.transform.Find("C_Load").gameObject, navigation);
 		panels.transform.Find("C_Options").gameObject.AddComponent<UIDeselectableMenu>();
 		FillOptionsPanel(panels.transform.Find("C_Options").gameObject);
+		FillMultiplayerPanel(panels.transform.Find("C_Multiplayer").gameObject);
 
 		// Credits: the scroller restarts each time the panel opens; the marker goes under the button
 		Make.Child<UITimedSlider>(panels.transform.Find("C_Credits").gameObject, "Slider_Credits");
@@ -112,6 +114,8 @@ public static partial class Prefabs
 		markerPos.transform.localPosition = new Vector3(0, -40, 0);
 		credits.AddComponent<UIMenuButtonCustomPos>().SelectMenuPos = markerPos.transform;
 
+		// The offer of the full version, gone from the full version at once
+		Make.Button(menu, "B_FullVersion", "MENU_FULLVERSION").gameObject.AddComponent<FreemiumObject>();
 		UIButton quit = Make.Button(menu, "B_Quit", "Quit");
 		quit.transform.localPosition = new Vector3(-500, -300, 0);
 		EventDelegate.Add(quit.onClick, quit.gameObject.AddComponent<UIQuitButton>().QuitApplication);
