@@ -7,6 +7,5 @@ public static partial class Prefabs
 		RegisterMaps();
 		RegisterHud();
 		RegisterMenus();
-		RegisterAttack();
 	}
 }
