@@ -32,6 +32,8 @@ public static class HostScreen
 					PrintSquadron(text, squadron, "  garrisoned");
 			}
 			PrintCases(text);
+			foreach (Case trench in Map.Instance.GetComponentsInChildren<Case>().Where(c => c.Type == Case.eType.Trench))
+				text.Append("trench ").Append(trench.name).Append("\n");
 		}
 
 		Camera camera = Camera.main;
