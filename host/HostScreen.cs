@@ -94,5 +94,11 @@ public static class HostScreen
 				_Text.Append(" (disabled)");
 			_Text.Append("\n");
 		}
+		// The score screens' result and stars are sprites
+		if (_Menu.GetComponent<UICampaignScore>() != null || _Menu.GetComponent<UIMultiplayerScore>() != null)
+		{
+			foreach (UISprite sprite in _Menu.GetComponentsInChildren<UISprite>(false).Where(s => OnScreen(s.transform)))
+				_Text.Append("  sprite ").Append(sprite.name).Append(": ").Append(sprite.spriteName).Append("\n");
+		}
 	}
 }

@@ -106,8 +106,9 @@ public static partial class Prefabs
 	/// A map of MAP_GRID: its game manager (sides, computer side, date, season, music), the Map with its cases
 	/// and buildings, and the units under the SquadronsManager
 	/// </summary>
-	static void MapPrefab(string _ID, GameManager.eCaseSeason _Season, int _Month, int _Year, Country _P1, Country _P2, bool _IsP2AI)
+	static GameManager MapPrefab(string _ID, GameManager.eCaseSeason _Season, int _Month, int _Year, Country _P1, Country _P2, bool _IsP2AI, string[] _Grid = null)
 	{
+		_Grid = _Grid ?? MAP_GRID;
 		GameObject root = Make.Prefab("Prefabs/MapPrefabs/" + _ID);
 		GameManager manager = root.AddComponent<GameManager>();
 		manager.CampaignMonth = _Month;
@@ -123,15 +124,15 @@ public static partial class Prefabs
 		manager.NextTurnSound = new FMODAsset { path = "event:/UI/NextTurn" };
 
 		Map map = Make.Child<Map>(root, "Map");
-		map.SizeX = MAP_GRID[0].Length;
-		map.SizeZ = MAP_GRID.Length;
+		map.SizeX = _Grid[0].Length;
+		map.SizeZ = _Grid.Length;
 		GameObject squadrons = Make.Child<SquadronsManager>(root, "SquadronsManager").gameObject;
 		for (int z = -1; z <= map.SizeZ; ++z)
 		{
 			for (int x = -1; x <= map.SizeX; ++x)
 			{
 				bool border = x < 0 || z < 0 || x == map.SizeX || z == map.SizeZ;
-				char letter = border ? '-' : MAP_GRID[z][x];
+				char letter = border ? '-' : _Grid[z][x];
 				Country side = char.IsUpper(letter) ? _P1 : _P2;
 				string building = "HBC".IndexOf(char.ToUpper(letter)) < 0 ? null : letter == 'C' ? "City" : char.ToUpper(letter) == 'H' ? "Headquarters" : "Factory";
 				string type = building != null ? building + "_1" : border ? "MapBorder" : letter == 'F' ? "Forest" : "Plain";
@@ -155,6 +156,7 @@ public static partial class Prefabs
 				}
 			}
 		}
+		return manager;
 	}
 
 	static void BuildingOn(GameObject _Case, Building.eType _Type, bool _IsOwned, Country _Owner)

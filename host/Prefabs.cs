@@ -6,6 +6,7 @@ public static partial class Prefabs
 		Make.Prefabs.Clear();
 		RegisterMaps();
 		RegisterHud();
+		RegisterEndGame();
 		RegisterMenus();
 	}
 }

@@ -187,6 +187,10 @@ public class UICampaignScore : MonoBehaviour {
 			
 			m_PlayerScoreLabel.text = m_To.ToString();
 			
+			// The final score itself is never counted below, so the stars it reaches show now
+			for(; m_Index < m_StarSprites.Length && m_To >= GameManager.Instance.CampaignScore[m_Index]; m_Index++)
+				m_StarSprites[m_Index].gameObject.SetActive(true);
+			
 			m_IsRunning = false;
 			
 			enabled = false;
