@@ -520,14 +520,13 @@ public class GameManager : MonoBehaviour
             Player1.HasHeadquarters = BuildingsManager.Instance.HasHeadquarters(Player1.Side);
             Player2.HasHeadquarters = BuildingsManager.Instance.HasHeadquarters(Player2.Side);
 
-            // Both checks run, so if both headquarters are gone player 1 is the winner set last.
+            // One check ends the game: if both headquarters are gone, player 2 wins.
             if (!Player1.HasHeadquarters)
             {
                 m_WinnerPlayer = Player2;
                 EndGame();
             }
-
-            if (!Player2.HasHeadquarters)
+            else if (!Player2.HasHeadquarters)
             {
                 m_WinnerPlayer = Player1;
                 EndGame();

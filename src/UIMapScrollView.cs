@@ -119,7 +119,7 @@ public class UIMapScrollView : MonoBehaviour
             return;
         }
 
-        UIButton[] lBtnList = m_Table.GetComponentsInChildren<UIButton>();
+        UIButton[] lBtnList = m_Table.GetComponentsInChildren<UIButton>(true);
         foreach (UIButton lBtn in lBtnList)
         {
             UIMapInfos lMapInfos = lBtn.GetComponent<UIMapInfos>();

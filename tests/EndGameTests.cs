@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Country = Squadron.eCountry;
+
+// Jobs 17 and 18: the end of a game and of the campaign, the win rules and the stars. The small German maps
+// end as soon as they start: Riga has no German unit (lost), Michael and Marne no French unit (won).
+public class EndGameTests
+{
+	const string DE_LIST = "click B_Campaign\nclick B_Campaign_DE\nwait 0.5\n";
+	const string PLAY = "click B_Validate\nwait 8\nclick B_Continue\nwait 4\nscreen";
+
+	/// <summary>
+	/// A player who has seen the tutorial, at the main menu
+	/// </summary>
+	static void StartToMainMenu()
+	{
+		TestHost.Start();
+		PlayerPrefs.SetInt("TutorialDone", 1);
+		TestHost.Run("wait 7");
+	}
+
+	static int Stars(int _Map)
+	{
+		return MenuManager.MainMenu.GetComponentsInChildren<UIMapInfos>()[_Map - 1].GetComponentInChildren<UICounterSprite>().Count;
+	}
+
+	[Fact]
+	public void LostMapThenWonMapUnlocksTheNext()
+	{
+		StartToMainMenu();
+		string lost = TestHost.Run(DE_LIST + "click C_Map_Button 3\n" + PLAY);
+		Assert.Contains("[EndCampaign]\n  L_ScoreNb: 80\n  button B_Menu \"MENU_MENU\"\n  button B_Replay \"MENU_REPLAY\"\n"
+			+ "  button B_Next \"MENU_NEXT\" (disabled)\n  sprite S_Result: Defeat\n", lost);
+		Assert.Contains("[LoadingScreen]\n  L_Desc: DESCMAP_DE_Riga", TestHost.Run("click B_Replay\nwait 12\nscreen"));
+		Assert.Contains("sprite S_Result: Defeat", TestHost.Run("click B_Continue\nwait 4\nscreen"));
+		Assert.Contains("button C_Map_Button \"MAPNAME_DE_Marne\" (disabled)", TestHost.Run("click B_Menu\nwait 5\nscreen"));
+
+		string won = TestHost.Run("click C_Map_Button 4\n" + PLAY);
+		// 80 reaches the thresholds 60 and 80 of 60, 80, 100
+		Assert.Contains("  button B_Next \"MENU_NEXT\"\n  sprite S_Result: Victory\n  sprite S_Star_0: Star\n  sprite S_Star_1: Star\nunit", won);
+		Assert.Contains(FMOD_StudioSystem.instance.Playing, e => e.Path == "event:/MUSIC/Victory");
+		Assert.Equal(80, SaveManager.CurrentPlayerSave.GetCampaignStatus("DE_Michael"));
+		string menu = TestHost.Run("click B_Menu\nwait 5\nscreen");
+		Assert.Contains("button C_Map_Button \"MAPNAME_DE_Michael\"\n  button C_Map_Button \"MAPNAME_DE_Marne\"\n", menu);
+		Assert.DoesNotContain("[EndCampaign]", menu);
+		Assert.Equal(2, Stars(4));
+	}
+
+	[Fact]
+	public void EndOnTheLastMapShowsTheFinalTextThenTheCredits()
+	{
+		StartToMainMenu();
+		TestHost.Run(DE_LIST + "click C_Map_Button 4\n" + PLAY);
+		string last = TestHost.Run("click B_Next\nwait 12\nclick B_Continue\nwait 4\nscreen");
+		Assert.Contains("[EndCampaign]\n  L_ScoreNb: 80\n  button B_Replay \"MENU_REPLAY\"\n  button B_End \"MENU_END\"\n  sprite S_Result: Victory", last);
+
+		Assert.Contains("[LoadingScreen]\n  L_Desc: DESCMAP_FINAL\n  button B_Continue \"MENU_END\"\n", TestHost.Run("click B_End\nwait 5\nscreen"));
+		Assert.False(GameManager.Exists);
+		string credits = TestHost.Run("click B_Continue\nwait 1\nscreen");
+		Assert.Contains("[MainMenu]\n  L_Title: Credits\n", credits);
+		Assert.DoesNotContain("[LoadingScreen]", credits);
+	}
+
+	/// <summary>
+	/// Loads a multiplayer map (two players) as the multiplayer panel would, then makes the change
+	/// </summary>
+	static string EndMulti(string _Map, Action _Change)
+	{
+		StartToMainMenu();
+		MapLoader.Instance.LoadMap(_Map);
+		TestHost.Run("wait 8\nclick B_Continue\nwait 1");
+		_Change();
+		return TestHost.Run("wait 3\nscreen");
+	}
+
+	static void Capture(Country _Side, Country _By)
+	{
+		BuildingsManager.Instance.GetHeadquarters(_Side).Capture(SquadronsManager.Instance.GetSquadronsFromCountry(_By)[0]);
+	}
+
+	static void RemoveUnits(Country _Side)
+	{
+		SquadronsManager.Instance.GetSquadronsFromCountry(_Side).ForEach(SquadronsManager.Instance.RemoveSquadron);
+	}
+
+	[Fact]
+	public void MultiplayerEndShowsTheWinnerAndBothScores()
+	{
+		// The French side wins when the German one has no unit
+		string screen = EndMulti("MULTI_Vosges", () => { });
+		Assert.Contains("[EndMulti]\n  L_PlayerWinner: GamePlayer 1\n  L_PlayerName_0: GamePlayer 1\n  L_PlayerScoreNb_0: 80\n"
+			+ "  L_PlayerName_1: GamePlayer 2\n  L_PlayerScoreNb_1: 80\n  button B_Menu \"MENU_MENU\"\n  button B_Replay \"MENU_REPLAY\"\n"
+			+ "  sprite S_Result: Victory\n  sprite S_ResultRibbon: Ribbon\n", screen);
+		Assert.Contains("[LoadingScreen]\n  L_Desc: DESCMAP_MULTI_Vosges", TestHost.Run("click B_Replay\nwait 8\nscreen"));
+	}
+
+	[Fact]
+	public void LosingTheHeadquartersEndsTheGame()
+	{
+		Assert.Contains("L_PlayerWinner: GamePlayer 2\n", EndMulti("MULTI_Argonne", () => Capture(Country.FR, Country.DE)));
+		Assert.Same(GameManager.Instance.Player2, GameManager.Instance.WinnerPlayer);
+	}
+
+	[Fact]
+	public void BothSidesAtOnce()
+	{
+		// No unit counts before the headquarters: the side that still has units wins
+		Assert.Contains("L_PlayerWinner: GamePlayer 2\n", EndMulti("MULTI_Argonne", () => { Capture(Country.DE, Country.FR); RemoveUnits(Country.FR); }));
+		// No unit on either side: a draw, no winner
+		string draw = EndMulti("MULTI_Argonne", () => { RemoveUnits(Country.FR); RemoveUnits(Country.DE); });
+		Assert.Contains("L_PlayerWinner: Draw\n", draw);
+		Assert.DoesNotContain("S_Result: Victory", draw);
+		Assert.Null(GameManager.Instance.WinnerPlayer);
+		// Both headquarters lost: one end, one score screen
+		string both = EndMulti("MULTI_Argonne", () => { Capture(Country.FR, Country.DE); Capture(Country.DE, Country.FR); });
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<UIMultiplayerScore>());
+		Assert.Contains("L_PlayerWinner: GamePlayer 2\n", both);
+	}
+
+	[Fact]
+	public void AStarShowsForEachThresholdTheScoreReaches()
+	{
+		StartToMainMenu();
+		TestHost.Run(DE_LIST + "click C_Map_Button 4\n" + PLAY);
+		UICampaignScore score = UnityEngine.Object.FindObjectOfType<UICampaignScore>();
+		foreach (int[] expected in new[] { new[] { 59, 0 }, new[] { 60, 1 }, new[] { 99, 2 }, new[] { 100, 3 }, new[] { 500, 3 } })
+		{
+			for (int i = 0; i < 3; ++i)
+				score.transform.Find("S_Star_" + i).gameObject.SetActive(false);
+			score.Setup(true, expected[0], 0.5f);
+			score.StartCount();
+			TestHost.Run("wait 1");
+			Assert.Equal(expected[1], score.GetComponentsInChildren<UISprite>().Count(s => s.name.StartsWith("S_Star")));
+		}
+	}
+}
