@@ -11,7 +11,7 @@ public static partial class Prefabs
 	const int MAP_LAYER = 8;
 
 	/// <summary>
-	/// Every map's grid, row z = 0 first, within a ring of border cases (the neighbours of the edge cases): '.' plain, 'F' forest, 'H'/'h' headquarters, 'B'/'b' factory of the
+	/// The maps' grid (unless a map brings its own), row z = 0 first, within a ring of border cases (the neighbours of the edge cases): '.' plain, 'F' forest, 'H'/'h' headquarters, 'B'/'b' factory of the
 	/// first/second side, 'C' a free city; units on plains: 'I'/'i' infantry, 'A'/'a' artillery, 'S' sappers,
 	/// 'T' supply car (upper case the first side, lower case the second)
 	/// </summary>

@@ -7,7 +7,7 @@ public static partial class Prefabs
 {
 	static void RegisterEndGame()
 	{
-		// German campaign after the Somme: lost at once (no German unit), then won at once twice (no French unit), the last one last
+		// German campaign after the Somme: Riga lost at once (no German unit), Michael and the last map won at once (no French unit)
 		string[] lost = { "H.ih", "...." }, won = { "HI.h", "...." };
 		MapPrefab("DE_Riga", GameManager.eCaseSeason.Fall, 9, 1917, Country.DE, Country.FR, true, lost).CampaignScore = new[] { 60, 80, 100 };
 		MapPrefab("DE_Michael", GameManager.eCaseSeason.Spring, 3, 1918, Country.DE, Country.FR, true, won).CampaignScore = new[] { 60, 80, 100 };
