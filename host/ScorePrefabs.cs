@@ -1,5 +1,5 @@
 // The start program's end-of-game pieces: the campaign and multiplayer score screens of the hud
-// manager, and the small maps that end at once (one side has no unit).
+// manager, and small maps that end in turn 1.
 using UnityEngine;
 using Country = Squadron.eCountry;
 
@@ -7,12 +7,17 @@ public static partial class Prefabs
 {
 	static void RegisterEndGame()
 	{
-		// German campaign after the Somme: Riga lost at once (no German unit), Michael and the last map won at once (no French unit)
-		string[] lost = { "H.ih", "...." }, won = { "HI.h", "...." };
-		MapPrefab("DE_Riga", GameManager.eCaseSeason.Fall, 9, 1917, Country.DE, Country.FR, true, lost).CampaignScore = new[] { 60, 80, 100 };
-		MapPrefab("DE_Michael", GameManager.eCaseSeason.Spring, 3, 1918, Country.DE, Country.FR, true, won).CampaignScore = new[] { 60, 80, 100 };
-		MapPrefab("DE_Marne", GameManager.eCaseSeason.Summer, 7, 1918, Country.DE, Country.FR, true, won).CampaignScore = new[] { 60, 80, 100 };
-		MapPrefab("MULTI_Vosges", GameManager.eCaseSeason.Winter, 4, 1916, Country.FR, Country.DE, false, won);
+		// German campaign after the Somme: Riga lost at once (no German unit); Michael and the last map are won by
+		// the German infantry, which knocks the weak French headquarters down and takes it in turn 1
+		string[] lost = { "H.ih", "...." }, won = { "H.Ih", "t..." };
+		foreach (GameManager map in new[] { MapPrefab("DE_Riga", GameManager.eCaseSeason.Fall, 9, 1917, Country.DE, Country.FR, true, lost),
+			MapPrefab("DE_Michael", GameManager.eCaseSeason.Spring, 3, 1918, Country.DE, Country.FR, true, won),
+			MapPrefab("DE_Marne", GameManager.eCaseSeason.Summer, 7, 1918, Country.DE, Country.FR, true, won) })
+		{
+			map.CampaignScore = new[] { 100, 130, 150 };
+			foreach (Building headquarters in map.GetComponentsInChildren<Building>(true))
+				headquarters.Informations.Strength = 4;
+		}
 
 		HudManager hud = Make.Prefabs["Prefabs/Manager/HudManager"].GetComponent<HudManager>();
 		hud.EndCampaignPrefab = CampaignScore();
