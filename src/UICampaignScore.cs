@@ -189,7 +189,10 @@ public class UICampaignScore : MonoBehaviour {
 			
 			// The final score itself is never counted below, so the stars it reaches show now
 			for(; m_Index < m_StarSprites.Length && m_To >= GameManager.Instance.CampaignScore[m_Index]; m_Index++)
+			{
 				m_StarSprites[m_Index].gameObject.SetActive(true);
+				SoundManager.Instance.PlayOneShotInterface(StarSound, transform.position);
+			}
 			
 			m_IsRunning = false;
 			
