@@ -31,6 +31,7 @@ public static class HostScreen
 				foreach (Squadron squadron in building)
 					PrintSquadron(text, squadron, "  garrisoned");
 			}
+			PrintCases(text);
 		}
 
 		Camera camera = Camera.main;
@@ -60,6 +61,21 @@ public static class HostScreen
 			_Squadron.LinkedCase != null ? _Squadron.LinkedCase.name : "-",
 			_Squadron.CurrentStrength, _Squadron.Skills.Strength, _Squadron.Level,
 			_Squadron.CurrentActionPoints, _Squadron.TotalActionPoints);
+		if (_Kind == "unit")
+			_Text.AppendFormat(CultureInfo.InvariantCulture, "  facing {0:0}\n", _Squadron.transform.localEulerAngles.y);
+		foreach (Squadron carried in _Squadron)
+			PrintSquadron(_Text, carried, "  carried");
+	}
+
+	/// <summary>
+	/// The highlighted cases by highlight (side colours, move, attack), then the selected ones
+	/// </summary>
+	private static void PrintCases(StringBuilder _Text)
+	{
+		var shown = Map.Instance.GetComponentsInChildren<CaseSelection>(false).OrderBy(s => s.transform.parent.name, System.StringComparer.Ordinal)
+			.GroupBy(s => s.name.StartsWith("Selection") ? "selected" : s.GetComponent<Renderer>().material.name);
+		foreach (var group in shown.OrderBy(g => g.Key, System.StringComparer.Ordinal))
+			_Text.Append("cases ").Append(group.Key).Append(":").Append(string.Concat(group.Select(s => " " + s.transform.parent.name.Split('_')[0]))).Append("\n");
 	}
 
 	private static bool InButton(Transform _Item, Transform _Menu)

@@ -93,7 +93,7 @@ public static partial class Prefabs
 			prefab.AddComponent<Animator>();
 			Squadron squadron = prefab.AddComponent<Squadron>();
 			squadron.Skills = _Skills;
-			squadron.Informations = new Squadron.Information { Name = "NAMESQUADRON_" + _Type, Type = _Type, Country = country, MovementType = _Move, LevelUpGains = gains };
+			squadron.Informations = new Squadron.Information { Name = "NAMESQUADRON_" + _Type, Description = "DESCSQUADRON_" + _Type, Type = _Type, Country = country, MovementType = _Move, LevelUpGains = gains };
 			squadron.Sounds = new Squadron.Sound();
 			Make.Child(prefab, Squadron.BONE_PS_ALLY_VEHICLE);
 			Make.Child(Make.Child(prefab, Squadron.PARTICLE_SYSTEM_ALLY), "PS_Shot");

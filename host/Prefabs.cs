@@ -7,6 +7,7 @@ public static partial class Prefabs
 		RegisterMaps();
 		RegisterHud();
 		RegisterEndGame();
+		RegisterCursor();
 		RegisterMenus();
 	}
 }
