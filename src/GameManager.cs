@@ -526,13 +526,14 @@ public class GameManager : MonoBehaviour
             Player1.HasHeadquarters = BuildingsManager.Instance.HasHeadquarters(Player1.Side);
             Player2.HasHeadquarters = BuildingsManager.Instance.HasHeadquarters(Player2.Side);
 
-            // One check ends the game: if both headquarters are gone, player 2 wins.
-            if (!Player1.HasHeadquarters)
+            // One check ends the game: if both headquarters are gone, the second makes player 1 the winner.
+            if (!Player1.HasHeadquarters && Player2.HasHeadquarters)
             {
                 m_WinnerPlayer = Player2;
                 EndGame();
             }
-            else if (!Player2.HasHeadquarters)
+
+            if (!Player2.HasHeadquarters)
             {
                 m_WinnerPlayer = Player1;
                 EndGame();

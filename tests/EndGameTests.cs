@@ -108,7 +108,7 @@ public class EndGameTests
 		// Both headquarters lost: one end, one score screen
 		string both = EndMulti(() => { Capture(Country.FR, Country.DE); Capture(Country.DE, Country.FR); });
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<UIMultiplayerScore>());
-		Assert.Contains("L_PlayerWinner: Bob\n", both);
+		Assert.Contains("L_PlayerWinner: Alice\n", both);
 	}
 
 	[Fact]
