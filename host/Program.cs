@@ -24,7 +24,7 @@ public static class Program
 		// Without input: start the app, show the main menu once it is there, and end
 		if (!hadInput && !HostGame.Quit)
 		{
-			HostGame.WaitFor(() => MenuManager.HasMainMenu && MenuManager.MainMenu.activeInHierarchy, 60.0f);
+			HostGame.WaitFor(() => MenuManager.HasMainMenu && MenuManager.MainMenu.activeInHierarchy && !(MenuManager.HasStartApp && MenuManager.StartApp.activeInHierarchy), 60.0f);
 			Console.Write(HostGame.Execute("screen"));
 		}
 		// The player writes the preferences to disk when the app ends, as Unity does
