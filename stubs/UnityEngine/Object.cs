@@ -280,7 +280,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)Find(typeof(T)); }
 		// For the other stand-ins (e.g. to send clicks): the components of this object that are of the given type.
-		public Component[] GetComponents(Type type) { return m_Components.FindAll(c => type.IsInstanceOfType(c) && !c.m_Destroyed).ToArray(); }
 		public T GetComponentInChildren<T>()
 		{
 			T[] all = GetComponentsInChildren<T>(false);
