@@ -346,7 +346,6 @@ public class GameManager : MonoBehaviour
 
             //Changing new turn
             CurrentTurn++;
-            m_UILabelTurn.text = "" + CurrentTurn;
 
         }
         else //Player 2
@@ -354,6 +353,8 @@ public class GameManager : MonoBehaviour
             CurrentPlayer = Player2;
             OpponentPlayer = Player1;
         }
+        // Written on each turn, so a game loaded in player 2's turn shows it too
+        m_UILabelTurn.text = "" + CurrentTurn;
 
         m_NextPlayer = OpponentPlayer;
 

@@ -27,6 +27,7 @@ public class SoundManager : MonoBehaviour
 	private float m_InterfaceVolume = 1.0f;
 
 	private EventInstance m_Music;
+	private FMODAsset m_MusicAsset;
 	private EventInstance m_Ambient;
 	private FMODAsset m_FightMusic;
 	private bool m_IsFighting;
@@ -148,6 +149,7 @@ public class SoundManager : MonoBehaviour
 		if (m_Ambient != null)
 			m_Ambient.stop(_StopMode);
 		m_Music = null;
+		m_MusicAsset = null;
 		m_Ambient = null;
 		m_FightMusic = null;
 		m_IsFighting = false;
@@ -158,11 +160,12 @@ public class SoundManager : MonoBehaviour
 	private void StartSingleMusic(FMODAsset _Music)
 	{
 		// Already playing, as when the main menu shows again
-		if (m_Music != null && _Music != null && m_Music.Path == _Music.path)
+		if (m_Music != null && _Music != null && m_MusicAsset == _Music)
 			return;
 
 		StopMusic(STOP_MODE.ALLOWFADEOUT);
 		m_Music = Play(FMOD_StudioSystem.instance.GetEvent(_Music), m_MusicVolume);
+		m_MusicAsset = _Music;
 	}
 
 	private EventInstance Play(EventInstance _Event, float _Volume)

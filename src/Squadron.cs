@@ -860,10 +860,14 @@ public class Squadron : FSM<Squadron>, IEnumerable<Squadron>, ISaveInfo<Squadron
         m_InsideSquadrons.Clear();
         SquadronsManager.Instance.AddSquadron(this);
 
-        // Then link or unlink the case depending on the squadron status
+        // Then link or unlink the case depending on the squadron status; a unit saved with no case
+        // (garrisoned or carried) keeps the all-zero rotation and is linked to none
         UnlinkCase();
         if (IsAlive)
-        { FindLinkedCase(); }
+        {
+            if (!_SquadronSave.Rotation.Equals(new Quaternion()))
+            { FindLinkedCase(); }
+        }
         else
         { gameObject.SetActive(false); }
     }

@@ -25,6 +25,7 @@ public class PauseTests
 
 		string left = TestHost.Run("click B_MainMenu\nclick B_Validate\nwait 6\nscreen");
 		Assert.StartsWith("[MainMenu]", left);
+		Assert.Equal("event:/MUSIC/MainMenu", Assert.Single(FMOD_StudioSystem.instance.Playing).Path);
 		Assert.DoesNotContain("camera", left);
 		Assert.False(Map.Exists || GameManager.Exists);
 	}

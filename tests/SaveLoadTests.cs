@@ -61,6 +61,8 @@ public class SaveLoadTests
 		string loaded = TestHost.Run("click B_Slot_1\nwait 8\nclick B_Continue\nwait 1\nscreen");
 		Assert.Contains("L_Tour: 2\n", loaded);
 		Assert.Equal(saved, Game(loaded));
+		// The garrisoned sappers, saved with no case, leave the supply car its case 0.0
+		Assert.Contains("button B_Transport", TestHost.Run("wait 1\ntap 0 0\nscreen"));
 		// Each side is paid by the buildings it holds in the save (the city the computer took)
 		GamePlayer german = GameManager.Instance.Player2;
 		int resources = german.Resources;
@@ -79,6 +81,19 @@ public class SaveLoadTests
 		TestHost.Start(folder);
 		Assert.Contains("L_Text: POPUP_LOADSAVE", TestHost.Run("wait 7\nclick B_ContinueGame\nscreen"));
 		Assert.Equal(saved, Game(TestHost.Run("click B_Validate\nwait 8\nclick B_Continue\nwait 1\nscreen")));
+	}
+
+	[Fact]
+	public void GameSavedInPlayer2sTurnLoadsWithItsTurnShown()
+	{
+		string folder = TestHost.Start();
+		TestHost.Run("wait 7\nclick B_Multiplayer\nwait 0.5\nclick C_Map_Button 1\nclick B_Play\nwait 8\nclick B_Continue\nwait 1"
+			+ "\nclick B_QuitTutorial\nwait 2\nclick S_Sandglass\nwait 4\n" + SAVE_INTO_SLOT_1);
+		PlayerPrefs.Save();
+
+		TestHost.Start(folder);
+		Assert.Contains("L_Tour: 1\n", TestHost.Run("wait 7\nclick B_Load\nclick B_Slot_1\nwait 8\nclick B_Continue\nwait 1\nscreen"));
+		Assert.Equal("GamePlayer2", GameManager.Instance.CurrentPlayer.Name);
 	}
 
 	[Fact]
