@@ -123,8 +123,8 @@ public static class HostGame
 	}
 
 	/// <summary>
-	/// The active UI object of that name, the last one created first (a popup over its menu), or the
-	/// _Index-th (from 1) of that name in hierarchy order (the buttons of a list)
+	/// The active UI object of that name on screen, the last one created first (a popup over its menu), or
+	/// the _Index-th (from 1) of that name in hierarchy order (the buttons of a list)
 	/// </summary>
 	public static GameObject FindActive(string _Name, int _Index = 0)
 	{
@@ -133,7 +133,7 @@ public static class HostGame
 		{
 			foreach (Transform t in root.GetComponentsInChildren<Transform>(false))
 			{
-				if (t.name == _Name && t.gameObject.activeInHierarchy)
+				if (t.name == _Name && t.gameObject.activeInHierarchy && HostScreen.OnScreen(t))
 					found.Add(t.gameObject);
 			}
 		}
@@ -147,7 +147,7 @@ public static class HostGame
 		if (target == null)
 		{
 			EngineHost.RunFrame();
-			return "no active object " + _Name + "\n";
+			return "no object on screen " + _Name + "\n";
 		}
 		UICamera.Click(target);
 		EngineHost.RunFrame();

@@ -93,7 +93,7 @@ public static class HostScreen
 	/// <summary>
 	/// Whether the UI object lies on the screen: tweens move hidden panels and widgets out of it
 	/// </summary>
-	private static bool OnScreen(Transform _Item)
+	public static bool OnScreen(Transform _Item)
 	{
 		Vector3 position = _Item.position;
 		return Mathf.Abs(position.x) <= Screen.width / 2 && Mathf.Abs(position.y) <= Screen.height / 2;
@@ -121,14 +121,18 @@ public static class HostScreen
 			if (!button.isEnabled)
 				_Text.Append(" (disabled)");
 			_Text.Append("\n");
-			// A button's info block (a save slot's map, date, turn and players)
-			Transform infos = button.transform.Find("C_Infos");
+			// A button's info block (a save slot's map, date, turn and players; a map's number) and its stars
+			Transform infos = button.transform.Find("C_Infos") ?? button.transform.Find("C_Content");
 			foreach (UILabel info in infos != null ? infos.GetComponentsInChildren<UILabel>(false) : new UILabel[0])
 			{
 				if (info != label)
 					_Text.Append("    ").Append(info.name).Append(": ").Append(info.text).Append("\n");
 			}
+			foreach (UICounterSprite counter in button.GetComponentsInChildren<UICounterSprite>(false))
+				_Text.Append("    ").Append(counter.name).Append(": ").Append(counter.GetComponentsInChildren<UIToggleSprite>().Count(s => s.CurrentState)).Append(" on\n");
 		}
+		foreach (UISlider slider in _Menu.GetComponentsInChildren<UISlider>(false).Where(s => OnScreen(s.transform)))
+			_Text.AppendFormat(CultureInfo.InvariantCulture, "  slider {0}: {1:0.00}\n", slider.name, slider.value);
 		// The score screens' result and stars are sprites
 		if (_Menu.GetComponent<UICampaignScore>() != null || _Menu.GetComponent<UIMultiplayerScore>() != null)
 		{

@@ -83,6 +83,8 @@ public static partial class Prefabs
 		mapButton.AddComponent<UIButton>();
 		mapButton.AddComponent<UIMapInfos>();
 		mapButton.AddComponent<UIDragScrollView>();
+		// Made after the menus, so MenuManager gives it no click sound: the prefab has its own
+		mapButton.AddComponent<UIButtonSound>().Setup(new FMODAsset { path = "event:/UI/ButtonClick" }, new FMODAsset { path = "event:/UI/ButtonHover" });
 		GameObject content = Make.Child(mapButton, "C_Content");
 		Make.Child<UISprite>(content, "S_IconMap");
 		Make.Label(content, "L_Name").gameObject.AddComponent<UILocalize>();

@@ -8,8 +8,9 @@ public static partial class Prefabs
 	static void RegisterEndGame()
 	{
 		// German campaign after the Somme: Riga lost at once (no German unit); Michael and the last map are won by
-		// the German infantry, which knocks the weak French headquarters down and takes it in turn 1
-		string[] lost = { "H.ih", "...." }, won = { "H.Ih", "t..." };
+		// the German infantry, which knocks the weak French headquarters down and takes it in turn 1 (in a column of
+		// four rows, whose upper rows the camera of so small a map shows)
+		string[] lost = { "H.ih", "...." }, won = { "Ht", "..", "I.", "h." };
 		foreach (GameManager map in new[] { MapPrefab("DE_Riga", GameManager.eCaseSeason.Fall, 9, 1917, Country.DE, Country.FR, true, lost),
 			MapPrefab("DE_Michael", GameManager.eCaseSeason.Spring, 3, 1918, Country.DE, Country.FR, true, won),
 			MapPrefab("DE_Marne", GameManager.eCaseSeason.Summer, 7, 1918, Country.DE, Country.FR, true, won) })

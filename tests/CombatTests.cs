@@ -18,7 +18,7 @@ public class CombatTests : IDisposable
 	static void PlayFirstMap()
 	{
 		TestHost.Start();
-		TestHost.Run("wait 7\nclick B_Campaign\nclick B_Campaign_FR\nclick C_Map_Button 1\nclick B_Validate\nwait 8\nclick B_Continue\nwait 1\nclick B_QuitTutorial\nwait 2");
+		TestHost.Run("wait 7\nclick B_Campaign\nwait 0.5\nclick B_Campaign_FR\nwait 0.5\nclick C_Map_Button 1\nclick B_Validate\nwait 8\nclick B_Continue\nwait 1\nclick B_QuitTutorial\nwait 2");
 	}
 
 	[Fact]

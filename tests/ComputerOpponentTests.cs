@@ -31,7 +31,7 @@ public class ComputerOpponentTests
 		// A seed under which its factory's draw lets it produce on its first turn
 		EngineHost.SetRandomSeed(6);
 		TestHost.Start();
-		TestHost.Run("wait 7\nclick B_Campaign\nclick B_Campaign_FR\nclick C_Map_Button 1\nclick B_Validate\nwait 8\nclick B_Continue\nwait 1\nclick B_QuitTutorial\nwait 2\nclick S_Sandglass");
+		TestHost.Run("wait 7\nclick B_Campaign\nwait 0.5\nclick B_Campaign_FR\nwait 0.5\nclick C_Map_Button 1\nclick B_Validate\nwait 8\nclick B_Continue\nwait 1\nclick B_QuitTutorial\nwait 2\nclick S_Sandglass");
 		Brain brain = GameManager.Instance.Player2.ComputerBrain;
 		bool thinking = brain.IsThinking;
 		bool back = HostGame.WaitFor(() => GameManager.Instance.CurrentTurn == 2, 30.0f);

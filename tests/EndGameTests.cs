@@ -8,9 +8,9 @@ using Country = Squadron.eCountry;
 // Riga has no German unit (lost at once); on Michael and Marne the German infantry takes the weak French headquarters.
 public class EndGameTests
 {
-	const string DE_LIST = "click B_Campaign\nclick B_Campaign_DE\nwait 0.5\n";
+	const string DE_LIST = "click B_Campaign\nwait 0.5\nclick B_Campaign_DE\nwait 0.5\n";
 	const string PLAY = "click B_Validate\nwait 8\nclick B_Continue\nwait 4\n";
-	const string TAKE_HQ = "tap 2 0\nwait 1\nclick B_Attack\nwait 1\ntap 3 0\ntap 3 0\nwait 6\ntap 2 0\nwait 1\nclick B_Move\nwait 1\ntap 3 0\ntap 3 0\nwait 4\nscreen";
+	const string TAKE_HQ = "tap 0 2\nwait 1\nclick B_Attack\nwait 1\ntap 0 3\ntap 0 3\nwait 6\ntap 0 2\nwait 1\nclick B_Move\nwait 1\ntap 0 3\ntap 0 3\nwait 4\nscreen";
 
 	/// <summary>
 	/// A player who has seen the tutorial, at the main menu
@@ -40,9 +40,8 @@ public class EndGameTests
 		Assert.Contains(FMOD_StudioSystem.instance.Playing, e => e.Path == "event:/MUSIC/Victory");
 		Assert.Equal(130, SaveManager.CurrentPlayerSave.GetCampaignStatus("DE_Michael"));
 		string menu = TestHost.Run("click B_Menu\nwait 5\nscreen");
-		Assert.Contains("button C_Map_Button \"MAPNAME_DE_Michael\"\n  button C_Map_Button \"MAPNAME_DE_Marne\"\n", menu);
+		Assert.Contains("button C_Map_Button \"MAPNAME_DE_Michael\"\n    L_Num: 4\n    C_Stars: 2 on\n  button C_Map_Button \"MAPNAME_DE_Marne\"\n", menu);
 		Assert.DoesNotContain("[EndCampaign]", menu);
-		Assert.Equal(2, MenuManager.MainMenu.GetComponentsInChildren<UIMapInfos>()[3].GetComponentInChildren<UICounterSprite>().Count);
 	}
 
 	[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 // Jobs 4 to 7: map lists, loading a map, the first-launch tutorial and the turn cycle, as a player runs them
 public class MapJobsTests
 {
-	const string LOAD_FIRST_MAP = "click B_Campaign\nclick B_Campaign_FR\nclick C_Map_Button 1\nclick B_Validate\nwait 8";
+	const string LOAD_FIRST_MAP = "click B_Campaign\nwait 0.5\nclick B_Campaign_FR\nwait 0.5\nclick C_Map_Button 1\nclick B_Validate\nwait 8";
 
 	static void StartToMainMenu()
 	{
@@ -29,15 +29,11 @@ public class MapJobsTests
 		StartToMainMenu();
 		// A best score above two of the map's three thresholds (300, 330, 350)
 		SaveManager.CurrentPlayerSave.SaveCampaignStatus("FR_Marne", 335);
-		string screen = TestHost.Run("click B_Campaign\nclick B_Campaign_FR\nwait 0.5\nscreen");
+		string screen = TestHost.Run("click B_Campaign\nwait 0.5\nclick B_Campaign_FR\nwait 0.5\nscreen");
 
-		int marne = screen.IndexOf("button C_Map_Button \"MAPNAME_FR_Marne\"\n");
-		Assert.True(marne >= 0, screen);
-		Assert.True(screen.IndexOf("button C_Map_Button \"MAPNAME_FR_Verdun\" (disabled)") > marne, screen);
+		Assert.Contains("button C_Map_Button \"MAPNAME_FR_Marne\"\n    L_Num: 1\n    C_Stars: 2 on\n"
+			+ "  button C_Map_Button \"MAPNAME_FR_Verdun\" (disabled)\n    L_Num: 2\n    C_Stars: 0 on\n", screen);
 		Assert.DoesNotContain("MAPNAME_DE", screen);
-		UIMapInfos[] maps = MenuManager.MainMenu.GetComponentsInChildren<UIMapInfos>();
-		Assert.Equal(new[] { "1", "2" }, maps.Select(m => m.GetComponentsInChildren<UILabel>().First(l => l.name == "L_Num").text));
-		Assert.Equal(new[] { 2, 0 }, maps.Select(m => m.GetComponentInChildren<UICounterSprite>().Count));
 	}
 
 	[Fact]
@@ -65,7 +61,7 @@ public class MapJobsTests
 		Assert.True(GameManager.Instance.InTutorial);
 
 		Assert.Contains("L_Tour: 1", TestHost.Run("click B_QuitTutorial\nwait 0.5\nscreen"));
-		string again = TestHost.Run("click B_Pause\nclick B_MainMenu\nclick B_Validate\nwait 5\n" + LOAD_FIRST_MAP + "\nclick B_Continue\nwait 1\nscreen");
+		string again = TestHost.Run("click B_Pause\nwait 0.5\nclick B_MainMenu\nclick B_Validate\nwait 5\n" + LOAD_FIRST_MAP + "\nclick B_Continue\nwait 1\nscreen");
 		Assert.DoesNotContain("[PauseMenu]", again);
 		Assert.Contains("L_Tour: 1", again);
 	}

@@ -66,11 +66,13 @@ public class MenuJobsTests
 		Assert.Equal(HostGame.FindActive("SelectPos").transform.position, HostGame.FindActive("Selection").transform.position);
 
 		// The credits scroller restarts when its panel opens again
-		UITimedSlider credits = HostGame.FindActive("Slider_Credits").GetComponent<UITimedSlider>();
-		TestHost.Run("wait 1");
-		Assert.Equal(1.0f, credits.value);
-		TestHost.Run("click B_Load\nclick B_Credits");
-		Assert.InRange(credits.value, 0.0f, 0.2f);
+		Assert.Contains("slider Slider_Credits: 1.00\n", TestHost.Run("wait 1\nscreen"));
+		Assert.Matches("slider Slider_Credits: 0\\.[01]", TestHost.Run("click B_Load\nclick B_Credits\nscreen"));
+
+		// A map button clicks too; in the multiplayer panel, after the German list was opened, it is the multiplayer map's
+		log = Logged(() => Assert.DoesNotContain("[Popup]", TestHost.Run("click B_Campaign\nwait 0.5\nclick B_Campaign_DE\nwait 0.5"
+			+ "\nclick B_Multiplayer\nwait 0.5\nclick C_Map_Button 1\nwait 0.5\nscreen")));
+		Assert.Equal(4, Regex.Matches(log, "start event:/UI/ButtonClick").Count);
 	}
 
 	[Fact]

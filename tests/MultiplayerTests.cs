@@ -19,7 +19,7 @@ public class MultiplayerTests
 	{
 		TestHost.Start();
 		string panel = TestHost.Run(OPEN + "type Input_P1 Alice\ntype Input_P2 Bob\nclick B_SwitchSides\nclick C_Map_Button 1\nscreen");
-		Assert.Contains("L_Side: DE\n  L_Name_P1: Alice\n  L_Side: FR\n  L_Name_P2: Bob\n  button C_Map_Button \"MAPNAME_MULTI_Argonne\"\n  button B_Play \"MENU_PLAY\"\n", panel);
+		Assert.Contains("L_Side: DE\n  L_Name_P1: Alice\n  L_Side: FR\n  L_Name_P2: Bob\n  button C_Map_Button \"MAPNAME_MULTI_Argonne\"\n    L_Num: 1\n  button B_Play \"MENU_PLAY\"\n", panel);
 
 		string game = TestHost.Run(PLAY + "screen");
 		Assert.Contains("L_Tour: 1\n  L_Nom: Alice\n  L_Resources: 150\n  L_Score: 360\n  L_Nom: Bob\n  L_Resources: 0\n", game);

@@ -35,7 +35,7 @@ public class PauseTests
 	{
 		TestHost.Start();
 		TestHost.Run("wait 7\nclick B_Options\nwait 0.5\nclick Toggle_Lighting\nclick Toggle_SSAO\nclick Toggle_AntiAliasing\nclick B_OptionsSave\nwait 1.5\nclick B_Validate");
-		string loaded = TestHost.Run("click B_Campaign\nclick B_Campaign_FR\nclick C_Map_Button 1\nclick B_Validate\nwait 8\nclick B_Continue\nwait 1\nscreen");
+		string loaded = TestHost.Run("click B_Campaign\nwait 0.5\nclick B_Campaign_FR\nwait 0.5\nclick C_Map_Button 1\nclick B_Validate\nwait 8\nclick B_Continue\nwait 1\nscreen");
 		Assert.Contains(" Light_Sun off Light_Fill off SSAOEffect on AntialiasingAsPostEffect off\n", loaded);
 
 		// The pause menu has its options too (the tutorial is open in it)

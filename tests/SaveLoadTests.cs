@@ -6,8 +6,8 @@ using Xunit;
 // Jobs 19 and 20: a game saved into a pause menu slot, then loaded or continued from the main menu in a second start on the same data folder
 public class SaveLoadTests
 {
-	const string CAMPAIGN_MAP = "click B_Campaign\nclick B_Campaign_FR\nclick C_Map_Button 1\nclick B_Validate";
-	const string SAVE_INTO_SLOT_1 = "click B_Pause\nclick L_Save\nclick B_Slot_1\nwait 2";
+	const string CAMPAIGN_MAP = "click B_Campaign\nwait 0.5\nclick B_Campaign_FR\nwait 0.5\nclick C_Map_Button 1\nclick B_Validate";
+	const string SAVE_INTO_SLOT_1 = "click B_Pause\nwait 0.5\nclick L_Save\nwait 0.5\nclick B_Slot_1\nwait 2";
 
 	/// <summary>
 	/// Opens the first French map and plays turn 1 (the sappers into the headquarters, an infantry forward), lets the
@@ -92,7 +92,7 @@ public class SaveLoadTests
 		PlayerPrefs.Save();
 
 		TestHost.Start(folder);
-		Assert.Contains("L_Tour: 1\n", TestHost.Run("wait 7\nclick B_Load\nclick B_Slot_1\nwait 8\nclick B_Continue\nwait 1\nscreen"));
+		Assert.Contains("L_Tour: 1\n", TestHost.Run("wait 7\nclick B_Load\nwait 0.5\nclick B_Slot_1\nwait 8\nclick B_Continue\nwait 1\nscreen"));
 		Assert.Equal("GamePlayer2", GameManager.Instance.CurrentPlayer.Name);
 	}
 
@@ -104,7 +104,7 @@ public class SaveLoadTests
 			+ "\nclick B_Validate\nclick B_Resume\nclick S_Sandglass");
 		Assert.True(HostGame.WaitFor(() => GameManager.Instance.CurrentTurn == 2, 60.0f));
 
-		Assert.Contains("L_Text: POPUP_SAVE_OVERRIDE", TestHost.Run("wait 3\nclick B_Pause\nclick L_Save\nclick B_Slot_1\nscreen"));
+		Assert.Contains("L_Text: POPUP_SAVE_OVERRIDE", TestHost.Run("wait 3\nclick B_Pause\nwait 0.5\nclick L_Save\nwait 0.5\nclick B_Slot_1\nscreen"));
 		TestHost.Run("click B_Cancel\nwait 2");
 		Assert.Equal(1, SaveManager.GetSavedGame(1).CurrentTurn);
 		TestHost.Run("click B_Slot_1\nclick B_Validate\nwait 2");
