@@ -47,7 +47,7 @@ public class UIGarrisonHud : MonoBehaviour
 			return;
 		
         // Cast assumes the container is a MonoBehaviour; another type throws here.
-        m_ObjectExists = ( (MonoBehaviour) _SquadronContainer).gameObject != null;
+        m_ObjectExists = ( (MonoBehaviour) _SquadronContainer) != null;
 
         // The container must also enumerate its squadrons; Update iterates this.
         m_GarrisonToTrack = _SquadronContainer as IEnumerable<Squadron>;
@@ -75,7 +75,8 @@ public class UIGarrisonHud : MonoBehaviour
 		if( m_SquadronContainer.NumGarrisonedUnits() > 0 
 			&& m_SquadronContainer.NumGarrisonedUnits() <= m_GarrisonButtons.Length 
 			&& m_GarrisonButtons[m_SquadronContainer.NumGarrisonedUnits() - 1] != null
-			&& m_GarrisonButtons[m_SquadronContainer.NumGarrisonedUnits() - 1].gameObject.activeInHierarchy)
+			&& m_GarrisonButtons[m_SquadronContainer.NumGarrisonedUnits() - 1].gameObject.activeInHierarchy
+			&& (m_SquadronContainer.NumGarrisonedUnits() == m_GarrisonButtons.Length || !m_GarrisonButtons[m_SquadronContainer.NumGarrisonedUnits()].gameObject.activeInHierarchy))
 			return;
 		
 		// Setup data accordingly

@@ -134,7 +134,7 @@ public class UIProductionScrollView : MonoBehaviour
     {
         // The UnityEngine.Object bool conversion makes this false when the container's object has
         // been destroyed.
-        m_ObjectExists = (_SquadronContainer as MonoBehaviour).gameObject;
+        m_ObjectExists = _SquadronContainer as MonoBehaviour;
         m_ActiveObject = _SquadronContainer;
         // The menu is shown only for a live container that can produce and belongs to this list's
         // side.

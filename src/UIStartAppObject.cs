@@ -88,8 +88,8 @@ public class UIStartAppObject : MonoBehaviour
 				if (MovieHasAudio == true)
 				{
 					// The event path is built from the movie file name. With AudioPath "VIDEOS/"
-					// and a movie "intro.ogv" it gives "event:/VIDEOS//intro".
-					SoundManager.Instance.StartMusic(BASE_AUDIO_PATH + AudioPath + "/" + System.IO.Path.GetFileNameWithoutExtension(m_MMT.Path));
+					// and a movie "intro.ogv" it gives "event:/VIDEOS/intro".
+					SoundManager.Instance.StartMusic(BASE_AUDIO_PATH + AudioPath + System.IO.Path.GetFileNameWithoutExtension(m_MMT.Path));
 				}
 				
 				enabled = false;

@@ -116,7 +116,7 @@ public class UISubtitles : MonoBehaviour
 			string[] vt = _ToParse.Replace(",", ".").Split(new char[]{ ':' });
 			for (int i = vt.Length - 1; i >= 0; i--)
 			{
-				fTime += fMul * float.Parse(vt[i]);
+				fTime += fMul * float.Parse(vt[i], System.Globalization.CultureInfo.InvariantCulture);
 				fMul *= 60;
 			}
 			return fTime;

@@ -90,10 +90,10 @@ public class UITimedSlider : UISlider
 		// A press pauses sliding by making the loop condition false. The value is left as it was.
 		m_CurrentTime = m_SlideTime;
 		m_CurrentRecoveryTime = 0.0f;
+		StopCoroutine("Recover");
 		if (isPressed == false)
 		{
-			// Each release starts another Recover without stopping earlier ones, and they all
-			// share m_CurrentRecoveryTime.
+			// Each release starts the one Recover, earlier ones being stopped above.
 			StartCoroutine("Recover");
 		}
 	}

@@ -38,6 +38,11 @@ public class UIToggleSprite : UIWidgetContainer
 		{
 			OnInit();
 		}
+		// Start never runs while the component is disabled, so one placed disabled is turned off here.
+		if (!isEnabled)
+		{
+			TurnOff();
+		}
 	}
 	
 	void Start()

@@ -39,7 +39,7 @@ public class MenuJobsTests
 		string logo = TestHost.Run("wait 1\nscreen");
 		Assert.Contains("L_Title: STUDIO_LOGO", logo);
 		Assert.DoesNotContain("B_Skip", logo);
-		Assert.Equal(new[] { "event:/VIDEOS//intro" }, Playing());
+		Assert.Equal(new[] { "event:/VIDEOS/intro" }, Playing());
 
 		Assert.Contains("button B_Skip", TestHost.Run("click Splash_Logo\nwait 0.3\nscreen"));
 		Assert.Contains("L_Title: GAME_TITLE", TestHost.Run("click B_Skip\nwait 1\nscreen"));
@@ -68,6 +68,9 @@ public class MenuJobsTests
 		// The credits scroller restarts when its panel opens again
 		Assert.Contains("slider Slider_Credits: 1.00\n", TestHost.Run("wait 1\nscreen"));
 		Assert.Matches("slider Slider_Credits: 0\\.[01]", TestHost.Run("click B_Load\nclick B_Credits\nscreen"));
+		// A click holds it for the recovery time after the last click, then it slides on
+		Assert.Matches("slider Slider_Credits: 0\\.[2-6]", TestHost.Run("wait 0.3\nclick Slider_Credits\nwait 3\nclick Slider_Credits\nwait 3\nscreen"));
+		Assert.Contains("slider Slider_Credits: 1.00\n", TestHost.Run("wait 3\nscreen"));
 
 		// A map button clicks too; in the multiplayer panel, after the German list was opened, it is the multiplayer map's
 		log = Logged(() => Assert.DoesNotContain("[Popup]", TestHost.Run("click B_Campaign\nwait 0.5\nclick B_Campaign_DE\nwait 0.5"

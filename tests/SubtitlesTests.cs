@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +17,23 @@ public class SubtitlesTests
 		Assert.DoesNotContain("SUB_", TestHost.Run("wait 0.5\nscreen"));
 		Assert.Contains("  L_Bottom: SUB_TITLE_PRESS\n", TestHost.Run("wait 0.4\nscreen"));
 		Assert.DoesNotContain("SUB_", TestHost.Run("wait 0.6\nscreen"));
+	}
+
+	[Fact]
+	public void TimesAreReadWhereTheDecimalSeparatorIsAComma()
+	{
+		CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+		try
+		{
+			TestHost.Start();
+			Assert.True(HostGame.WaitFor(() => HostGame.FindActive("Subtitles") != null, 10));
+			Assert.Contains("  L_Default: SUB_TITLE_WELCOME\n", TestHost.Run("wait 0.5\nscreen"));
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
