@@ -368,8 +368,8 @@ public class GameManager : MonoBehaviour
         //Then launch new turn for each user, Running the HUD
         HudManager.Instance.LaunchNextTurn(CurrentPlayer.Side);
 
-        // Added on every turn without ever being removed, so StartNextTurn may run more than once
-        // per HUD event.
+        // Removed first, so a turn started again before the HUD event keeps one subscription.
+        HudManager.Instance.OnStartNextTurnEvent -= StartNextTurn;
         HudManager.Instance.OnStartNextTurnEvent += StartNextTurn;
 
         //Lock HUD when AI

@@ -180,8 +180,10 @@ public class HudManager : MonoBehaviour
 		m_NextTurn.SetActive(true);
 		NGUITools.BringForward(m_NextTurn);
 
-		// give a short display before animation disapears
-		StartCoroutine(DestroyNextTurn());
+		// give a short display before animation disapears; an earlier call's wait is stopped so
+		// it can't end this banner early
+		StopCoroutine("DestroyNextTurn");
+		StartCoroutine("DestroyNextTurn");
 	}
 	
 	private void EndGame(GameObject _VictoryScreen, bool _IsVictory)

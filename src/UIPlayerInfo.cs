@@ -20,7 +20,7 @@ public class UIPlayerInfo : MonoBehaviour
         playerName.value = Localization.Get(_Player.Name);
 
         m_ResourceLabel = transform.Find("S_Infos/L_Resources").gameObject.GetComponent<UILabel>();
-        m_ResourceLabel.text = _Player.Score.ToString();
+        m_ResourceLabel.text = _Player.Resources.ToString();
 
         m_ScoreLabel = transform.Find("S_Infos/L_Score").gameObject.GetComponent<UILabel>();
         m_ScoreLabel.text = _Player.Score.ToString();

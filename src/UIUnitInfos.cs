@@ -115,7 +115,8 @@ public class UIUnitInfos : MonoBehaviour {
             FormatAttackLabel(m_AirAttack, (_Unit.Skills.AirMaxRange > 0) ? _Unit.Skills.AirFirepower : 0, 20);
             FormatAttackLabel(m_SeaAttack, (_Unit.Skills.SeaMaxRange > 0) ? _Unit.Skills.SeaFirepower : 0, 20);
 
-            m_Armor.text = _Unit.Skills.Armor.ToString();
+            if (m_Armor)
+                m_Armor.text = _Unit.Skills.Armor.ToString();
         }
         else
         {
@@ -123,7 +124,8 @@ public class UIUnitInfos : MonoBehaviour {
             FormatAttackLabel(m_AirAttack, (_Unit.Skills.AirMaxRange > 0) ? _Unit.GetBaseAttackValue(Squadron.eMovementType.Air) : 0, 20);
             FormatAttackLabel(m_SeaAttack, (_Unit.Skills.SeaMaxRange > 0) ? _Unit.GetBaseAttackValue(Squadron.eMovementType.Sea) : 0, 20);
 
-            m_Armor.text = _Unit.GetBaseDefenseValue().ToString();
+            if (m_Armor)
+                m_Armor.text = _Unit.GetBaseDefenseValue().ToString();
         }
     }
 
