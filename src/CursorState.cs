@@ -48,9 +48,10 @@ public class CursorStateAttack : State<CursorSelection>
 				}
 			}
 			
-			int caseX, caseZ;
+			int caseX = -1, caseZ = -1;
 			
-			currentCase.GetTiledPositionFromName(out caseX, out caseZ);
+			if(currentCase != null)
+				currentCase.GetTiledPositionFromName(out caseX, out caseZ);
 
 			// A case is marked only when the position parsed from its name matches its array slot.
 			if(currentCase != null && _PosX == caseX && _PosZ == caseZ)

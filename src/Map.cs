@@ -125,10 +125,11 @@ public class Map : MonoBehaviour
 
 	public void UnselectAll()
 	{
-		// Grid cells with no tile are null and would throw here.
+		// Grid cells with no tile are null and are skipped.
 		foreach (Case thisCase in MappedCases)
 		{
-			thisCase.Unselect(true);
+			if (thisCase != null)
+				thisCase.Unselect(true);
 		}
 	}
 }

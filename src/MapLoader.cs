@@ -34,9 +34,9 @@ public class MapLoader : MonoBehaviour
     {
         get
         {
-			// True only while both requests exist and neither is done; once the camera request
-			// finishes, this returns false even if the map is still loading.
-			bool IsBeingLoaded = m_MapRequest != null && !m_MapRequest.isDone &&
+			// True while either request exists and is not done: the map is requested first, then
+			// the camera.
+			bool IsBeingLoaded = m_MapRequest != null && !m_MapRequest.isDone ||
 								 m_CameraRequest != null && !m_CameraRequest.isDone;
             return IsBeingLoaded;
         }
@@ -48,12 +48,12 @@ public class MapLoader : MonoBehaviour
 		{
 			if (Loading)
 			{
-				// The camera counts for the first quarter and the map for the rest; a map at 0.6
-				// with the camera done gives 0.25 + 0.45 = 0.7.
-				if (m_CameraRequest.isDone)
-					return 0.25f + m_MapRequest.progress * 0.75f;
+				// The map counts for the first three quarters and the camera, requested once the map
+				// is done, for the rest; a camera at 0.6 gives 0.75 + 0.15 = 0.9.
+				if (m_MapRequest.isDone)
+					return 0.75f + m_CameraRequest.progress * 0.25f;
 				else
-					return m_CameraRequest.progress * 0.25f;
+					return m_MapRequest.progress * 0.75f;
 			}
 			else
 			{
@@ -211,7 +211,6 @@ public class MapLoader : MonoBehaviour
 
 	public void LoadMap(string _MapID)
 	{
-		m_IsLoading = true; 
         // Every exit path below calls ManagerStarted, so this wait is always released, either here
         // or in EndLoad.
         StartManager.Instance.AddManagerToWait(this);
@@ -240,6 +239,7 @@ public class MapLoader : MonoBehaviour
             return;
         }
 
+		m_IsLoading = true; 
 		MenuManager.ShowLoadingScreen(false, false);
 
 		if (m_LoadingScreen == null)

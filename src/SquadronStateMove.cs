@@ -147,6 +147,8 @@ public class SquadronStateMove : State<Squadron>
 					{
 						if( m_TargetCase.LinkedSquadron != null && m_TargetCase.LinkedSquadron != m_FSM && m_TargetCase.LinkedSquadron.CanGarrisonUnit( m_FSM ) == false )
 						{
+							// The occupant locked in LinkSetup is left here, so it is unlocked now.
+							m_TargetCase.LinkedSquadron.UnlockSquadron();
 							GoBack();
 						}
 						else

@@ -42,6 +42,18 @@ public class CombatTests : IDisposable
 	}
 
 	[Fact]
+	public void AMapWithNoCaseInASlotShowsTheAttackRangeAndPassesTheTurn()
+	{
+		PlayFirstMap();
+		UnityEngine.Object.Destroy(HostGame.FindCase("2.3"));
+		TestHost.Run("wait 0.1");
+		Map.Instance.SetupMappedCases();
+		Assert.Contains("cases AttackAll: 0.3 1.2 1.4 2.2 2.4\n", TestHost.Run("tap 1 3\nclick B_Attack\nscreen"));
+		TestHost.Run("tap 1 3\nclick S_Sandglass");
+		Assert.True(HostGame.WaitFor(() => GameManager.Instance.CurrentTurn == 2, 60.0f));
+	}
+
+	[Fact]
 	public void RepairUnitRepairsAHurtOwnBuildingAtTheEnd()
 	{
 		PlayFirstMap();

@@ -53,6 +53,16 @@ public class MapJobsTests
 	}
 
 	[Fact]
+	public void RefusedLoadLeavesTheWayBackToTheMainMenu()
+	{
+		PlayFirstMap();
+		// The map already open is not loaded again
+		MapLoader.Instance.LoadMap("FR_Marne");
+		Assert.StartsWith("[MainMenu]", TestHost.Run("click B_Pause\nwait 0.5\nclick B_MainMenu\nclick B_Validate\nwait 6\nscreen"));
+		Assert.False(GameManager.Exists);
+	}
+
+	[Fact]
 	public void TutorialOpensOnTheFirstLaunchOnly()
 	{
 		StartToMainMenu();

@@ -161,6 +161,20 @@ public class UnitActionsTests
 	}
 
 	[Fact]
+	public void UnitTurnedBackFromATransportLeavesItFreeToMove()
+	{
+		PlayFirstMap();
+		Squadron car = Unit("SupplyCar_FR_0.0");
+		TestHost.Run("tap 1 1\nclick B_Move\ntap 0 0\npress 0 0\nrelease 0 0");
+		// The car can take no more by the time the infantry gets there
+		car.Skills.MaxWeight = 0;
+		string back = TestHost.Run("wait 6\nscreen");
+		car.Skills.MaxWeight = 3;
+		Assert.Contains("unit FR Infantry Infantry_FR_1.1 case 1.1_Plain-Summer-0", back);
+		Assert.Contains("  button B_Move \"MENU_MOVE\"\n", TestHost.Run("tap 0 0\nscreen"));
+	}
+
+	[Fact]
 	public void TransportTakesListedUnitsWithinItsLimitsAndLeavesThemInABuilding()
 	{
 		PlayFirstMap();
