@@ -116,9 +116,10 @@ public class BuildingsManager : MonoBehaviour
             m_Income[buildingSide] += _NewBuilding.InstInformations.IncomePerTurn;
             if (_NewBuilding.Informations.Type == Building.eType.Headquarters)
             {
-                // The first headquarters added for a side is kept; later ones are ignored.
-                if (!m_Headquarters.ContainsKey(buildingSide))
-                    m_Headquarters.Add(buildingSide, _NewBuilding);
+                // The first headquarters added for a side is kept until it is removed; later ones
+                // are ignored.
+                if (!HasHeadquarters(buildingSide))
+                    m_Headquarters[buildingSide] = _NewBuilding;
             }
         }
     }

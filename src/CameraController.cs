@@ -102,7 +102,7 @@ public class CameraController : MonoBehaviour {
 
 		Vector3 position = transform.position;
 		position.y = FieldOfViewSettings.StartingY;
-		SetPosition( position );
+		transform.position = position;
 
 		Vector3 startTile = Vector3.zero;
 		Vector3 endTile = Vector3.zero;
@@ -121,6 +121,8 @@ public class CameraController : MonoBehaviour {
 		HexagonHelper.ComputePositionFromTiled( Map.Instance.SizeX / 2, Map.Instance.SizeZ / 2, out m_MapCenter );
 
 		ComputeLimits( );
+		// Clamped once the limits of this height are known.
+		SetPosition( position );
 	}
 
 	void Update()

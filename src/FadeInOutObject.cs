@@ -43,9 +43,9 @@ public class FadeInOutObject : MonoBehaviour {
 		m_DestAlpha = _DestAlpha;
 		m_CurrentAlpha = renderer.material.color.a;
 
-		// Rate per second is the distance multiplied by Duration. From 1 to 0 with Duration 2, the
-		// rate is -2 and the fade takes 0.5 s, not 2 s.
-		m_Inc = (m_DestAlpha-m_CurrentAlpha)*Duration;
+		// Rate per second is the distance divided by Duration. From 1 to 0 with Duration 2, the
+		// rate is -0.5 and the fade takes 2 s.
+		m_Inc = (m_DestAlpha-m_CurrentAlpha)/Duration;
 
 		enabled = true;
 	}

@@ -80,8 +80,7 @@ public class GameSave
 
         // Building Save
         m_MapBuildings = new List<BuildingSave>();
-        // Includes inactive buildings. Load finds buildings with FindObjectsOfType instead, which
-        // skips inactive ones.
+        // Includes inactive buildings, as Load does.
         Building[] tBuildings = Map.Instance.gameObject.GetComponentsInChildren<Building>(true);
         foreach (Building tBuilding in tBuildings)
         {
@@ -154,7 +153,7 @@ public class GameSave
 		}
 
             // Buildings
-        Building[] tBuildings = GameObject.FindObjectsOfType<Building>();
+        Building[] tBuildings = Map.Instance.gameObject.GetComponentsInChildren<Building>(true);
         foreach (Building tBuilding in tBuildings)
         {
             BuildingSave tSave = FindBuildingSave(tBuilding.name);

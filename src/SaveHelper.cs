@@ -137,9 +137,8 @@ public static class SaveHelper {
 			using (MemoryStream tFile = new MemoryStream())
 			{
 				tBinaryFormatter.Serialize(tFile, _ToSerialize);
-				// GetBuffer returns the whole internal buffer, which can be longer than the
-				// written data. The trailing bytes are usually ignored by Deserialize.
-				_ByteArray = tFile.GetBuffer();
+				// ToArray returns the written data only, not the spare capacity of the buffer.
+				_ByteArray = tFile.ToArray();
 			}
 
 			return true;

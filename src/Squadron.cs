@@ -516,11 +516,11 @@ public class Squadron : FSM<Squadron>, IEnumerable<Squadron>, ISaveInfo<Squadron
         public void Reset()
         {
             ObjectGO.SetActive(true);
-            Vector3 newPosition = ObjectGO.transform.position;
-            // Puts the member back at ground level, undoing any height offset left by its death
-            // animation.
+            Vector3 newPosition = ObjectGO.transform.localPosition;
+            // Puts the member back at its squadron's level, undoing any height offset left by its
+            // death animation.
             newPosition.y = 0;
-            ObjectGO.transform.position = newPosition;
+            ObjectGO.transform.localPosition = newPosition;
 
             if (ObjectAnimator != null)
             { ObjectAnimator.SetInteger("State", (int)eAnimationType.Idle); }

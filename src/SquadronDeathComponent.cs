@@ -24,7 +24,7 @@ public class SquadronDeathComponent : MonoBehaviour
 	/// </summary>
 	public void End()
 	{
-		Vector3 Pos = transform.position + Vector3.up * DEATH_THRESHOLD;
+		Vector3 Pos = transform.position + Vector3.down * DEATH_THRESHOLD;
 		transform.position = Pos;
 		MonoBehaviour.Destroy(this);
 		gameObject.SetActive( false );
