@@ -84,8 +84,8 @@ public class BrainStateBuilding : State<Brain>
 
 				foreach (Squadron s in desiredSortedUnits)
 				{
-					// The check is <=, so a type with 2 units still passes and can reach 3.
-					if (squadTypeDict.ContainsKey(s.Informations.Type) == false || squadTypeDict[s.Informations.Type] <= MAX_UNIT_TO_HAVE)
+					// A type with 2 units is not produced again.
+					if (squadTypeDict.ContainsKey(s.Informations.Type) == false || squadTypeDict[s.Informations.Type] < MAX_UNIT_TO_HAVE)
 					{
 						// Only combat squads with a ground range and no "Train" in their name are
 						// built. Each success is counted at once so the cap holds within the same

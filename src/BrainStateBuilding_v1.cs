@@ -69,7 +69,7 @@ public class BrainStateBuilding_v1 : State<Brain>
 			}
 			foreach (Squadron residentSquadron in buildingEjectedList)
 			{
-				if (building.ExitUnit(residentSquadron, true) == true)
+				if (building.ExitUnit(residentSquadron, true) == true && m_MovingSquadron.Contains(residentSquadron) == false)
 					m_MovingSquadron.Add(residentSquadron);
 			}
 

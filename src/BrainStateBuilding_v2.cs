@@ -21,7 +21,7 @@ public class BrainStateBuilding_v2 : State<Brain>
 		base.Start();
 
         // Every squadron of the side starts in the move list; squadrons released from garrisons
-        // are added later.
+        // are added later if missing.
         m_MovingSquadron = new List<Squadron>(SquadronsManager.Instance.GetSquadronsFromCountry(m_FSM.LinkedPlayer.Side));
         m_CurrentPlayerBuildings = BuildingsManager.Instance.GetBuildingsFromCountry(m_FSM.LinkedPlayer.Side);
 
@@ -99,7 +99,7 @@ public class BrainStateBuilding_v2 : State<Brain>
 
             foreach (Squadron SquadronInGarrison in SquadronInGarrisons)
             {
-                if (PlayerBuilding.ExitUnit(SquadronInGarrison, true))
+                if (PlayerBuilding.ExitUnit(SquadronInGarrison, true) && !m_MovingSquadron.Contains(SquadronInGarrison))
                 {
                     m_MovingSquadron.Add(SquadronInGarrison);
                 }

@@ -42,7 +42,7 @@ public class BrainStateBuilding_v3 : State<Brain>
     /// </summary>
     private const float RANDOM_PRODUCE = 0.7f;
     /// <summary>
-    /// A type is produced while its count is at most this value, so up to 3 per type can end up
+    /// A type is produced while its count is below this value, so up to 2 per type can end up
     /// existing.
     /// </summary>
     private const int MAX_UNIT_TO_HAVE = 2;
@@ -110,7 +110,7 @@ public class BrainStateBuilding_v3 : State<Brain>
                 {
                     // A type that is not in the dictionary has a count of zero.
                     if (!NumSquadrons.ContainsKey(BestSquadron.Informations.Type)
-                        || NumSquadrons[BestSquadron.Informations.Type] <= MAX_UNIT_TO_HAVE)
+                        || NumSquadrons[BestSquadron.Informations.Type] < MAX_UNIT_TO_HAVE)
                     {
                         // Only combat types with ground range above 0 are produced, and names
                         // containing "Train" are left out.
@@ -149,7 +149,7 @@ public class BrainStateBuilding_v3 : State<Brain>
 
             foreach (Squadron SquadronInGarrison in SquadronInGarrisons)
             {
-                if (PlayerBuilding.ExitUnit(SquadronInGarrison, true))
+                if (PlayerBuilding.ExitUnit(SquadronInGarrison, true) && !m_MovingSquadron.Contains(SquadronInGarrison))
                 {
                     m_MovingSquadron.Add(SquadronInGarrison);
                 }

@@ -37,13 +37,11 @@ public class BrainStateMove : State<Brain>
     /// <summary>
     /// Comparer used to order the moving squadrons. Squadrons that have a GarrisonLeft set come
     /// first, then transports. Among peers the weakest goes first, and on equal strength the one
-    /// with fewer total action points goes first. When both sides have a GarrisonLeft, or both lack
-    /// one but differ in transport skill, the answer depends only on a, so the comparison is not
-    /// symmetric for those pairs.
+    /// with fewer total action points goes first.
     /// </summary>
     private static int SortMovingSquadrons(Squadron a, Squadron b)
     {
-        if (a.GarrisonLeft == null && b.GarrisonLeft == null && a.Skills.TransportSquad == b.Skills.TransportSquad)
+        if ((a.GarrisonLeft == null) == (b.GarrisonLeft == null) && a.Skills.TransportSquad == b.Skills.TransportSquad)
         {
             if (a.CurrentStrength == b.CurrentStrength)
             {
@@ -56,7 +54,7 @@ public class BrainStateMove : State<Brain>
         }
         else
         {
-            if (a.GarrisonLeft != null || b.GarrisonLeft != null)
+            if ((a.GarrisonLeft == null) != (b.GarrisonLeft == null))
             {
                 return a.GarrisonLeft != null ? -1 : 1;
             }
@@ -635,9 +633,8 @@ public class BrainStateMove : State<Brain>
                         }
                     }
                     // Marked as leaving only if a non-full own building lies within
-                    // MIN_DIST_TO_BUILDING. If every building is full, the distance stays -1,
-                    // which also passes this test.
-                    if(nearestBuildingDist <= MIN_DIST_TO_BUILDING)
+                    // MIN_DIST_TO_BUILDING. If every building is full, the distance stays -1.
+                    if(nearestBuildingDist != -1 && nearestBuildingDist <= MIN_DIST_TO_BUILDING)
                     {
                         m_TransportLeavingUnits.Add(_CurrentSquadron);
                     }

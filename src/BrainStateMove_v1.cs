@@ -17,7 +17,7 @@ public class BrainStateMove_v1 : State<Brain>
 	bool			m_WillAttackAfter;
 	bool			m_CanNextSquadronMove = true;
 
-	bool			DEBUG_AllTheWay = false;
+	bool			DEBUG_AllTheWay = true;
 	Vector2			DEBUG_SrollPos = Vector2.zero;
 	int				DEBUG_ShowCurrentUnit = -1;
 	int				DEBUG_SelectedNode = -1;
@@ -358,10 +358,10 @@ public class BrainStateMove_v1 : State<Brain>
 		}
 
 		// DEBUG
-		if (DEBUG_ShowCurrentUnit == -1)
+		if (DEBUG_AllTheWay == true || DEBUG_ShowCurrentUnit == -1)
 		{
-			// A set DEBUG_ShowCurrentUnit pauses the loop after each moved squadron until the
-			// debug GUI clears it.
+			// Unless DEBUG_AllTheWay is set, a set DEBUG_ShowCurrentUnit pauses the loop after each
+			// moved squadron until the debug GUI clears it.
 			while (m_CanNextSquadronMove == true && m_CurrentSquadron < m_ActiveSquadrons.Count)
 			{
 				Squadron	currentSquadron = m_ActiveSquadrons[m_CurrentSquadron];

@@ -402,8 +402,9 @@ public class BrainStateMove_v2 : State<Brain>
             return;
         }
 
-        // While a debug unit is being shown, moves are paused until NEXT or END clears it.
-        if (DEBUG_ShowCurrentUnit == -1)
+        // Unless DEBUG_AllTheWay is set, moves are paused while a debug unit is being shown, until
+        // NEXT or END clears it.
+        if (DEBUG_AllTheWay || DEBUG_ShowCurrentUnit == -1)
         {
             while (m_CanNextSquadronMove && m_CurrentSquadron < m_ActiveSquadrons.Count)
             {
@@ -450,7 +451,7 @@ public class BrainStateMove_v2 : State<Brain>
     private int DEBUG_SelectedNode = -1;
     private List<string> DEBUG_ReachableNodes = new List<string>();
     private List<Vector3> DEBUG_ReachableNodesPos = new List<Vector3>();
-    private bool DEBUG_AllTheWay;
+    private bool DEBUG_AllTheWay = true;
 
     /// <summary>
     /// Draws the path costs and node scores for the squadron being shown. END turns the pausing off

@@ -59,7 +59,7 @@ public class BrainStateMove_v3 : State<Brain>
     private List<Squadron> m_TransportLeavingUnits = new List<Squadron>();
 
     // DEBUG
-    private bool DEBUG_AllTheWay = false;
+    private bool DEBUG_AllTheWay = true;
 
     private Vector2 DEBUG_SrollPos = Vector2.zero;
 
@@ -93,7 +93,7 @@ public class BrainStateMove_v3 : State<Brain>
     /// </summary>
     private static int SortMovingSquadrons(Squadron a, Squadron b)
     {
-        if (a.GarrisonLeft == null && b.GarrisonLeft == null &&
+        if ((a.GarrisonLeft == null) == (b.GarrisonLeft == null) &&
             a.Skills.TransportSquad == b.Skills.TransportSquad)
         {
             if (a.CurrentStrength == b.CurrentStrength)
@@ -105,7 +105,7 @@ public class BrainStateMove_v3 : State<Brain>
         }
         else
         {
-            if (a.GarrisonLeft != null || b.GarrisonLeft != null)
+            if ((a.GarrisonLeft == null) != (b.GarrisonLeft == null))
             {
                 return a.GarrisonLeft != null ? -1 : 1;
             }
@@ -936,9 +936,8 @@ public class BrainStateMove_v3 : State<Brain>
                         }
                     }
 
-                    // closest stays -1 when no non-full building exists, and -1 also passes this
-                    // check.
-                    if (closest <= MIN_DIST_TO_BUILDING)
+                    // closest stays -1 when no non-full building exists.
+                    if (closest != -1 && closest <= MIN_DIST_TO_BUILDING)
                     {
                         m_TransportLeavingUnits.Add(_CurrentSquadron);
                     }
@@ -1031,7 +1030,7 @@ public class BrainStateMove_v3 : State<Brain>
         }
 
         // Move each unit
-        while (DEBUG_ShowCurrentUnit == -1 &&
+        while ((DEBUG_AllTheWay || DEBUG_ShowCurrentUnit == -1) &&
                m_CanNextSquadronMove &&
                m_CurrentSquadron < m_ActiveSquadrons.Count)
         {
@@ -1077,8 +1076,8 @@ public class BrainStateMove_v3 : State<Brain>
     #region DEBUG
     public void DEBUG_GUI()
     {
-        // Once END is pressed, this resets the pause every GUI frame, so Update runs without
-        // stopping.
+        // While DEBUG_AllTheWay is set (its default, or once END is pressed), this resets the pause
+        // every GUI frame, and Update runs without stopping.
         if (DEBUG_AllTheWay)
         {
             DEBUG_ShowCurrentUnit = -1;

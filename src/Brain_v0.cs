@@ -124,7 +124,7 @@ public class BrainStateBuilding_v0 : State<Brain>
     {
         base.Start();
         // Starts from every squadron of the side. Units released from buildings are appended to
-        // this list.
+        // this list if missing.
         m_MovingSquadron = new List<Squadron>(SquadronsManager.Instance.GetSquadronsFromCountry(m_FSM.LinkedPlayer.Side));
         m_CurrentPlayerBuildings = BuildingsManager.Instance.GetBuildingsFromCountry(m_FSM.LinkedPlayer.Side);
         Debug.Log("***** Brain " + m_FSM.LinkedPlayer.Name + " Start Building");
@@ -159,7 +159,7 @@ public class BrainStateBuilding_v0 : State<Brain>
             }
             foreach (Squadron unit in exitingSquadrons)
             {
-                if (currentBuilding.ExitUnit(unit, true))
+                if (currentBuilding.ExitUnit(unit, true) && !m_MovingSquadron.Contains(unit))
                 {
                     m_MovingSquadron.Add(unit);
                 }

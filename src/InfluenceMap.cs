@@ -157,7 +157,7 @@ public class InfluenceMap
 	public void		CreateMap()
 	{
 		// Reallocates only when the map size changed; otherwise keys are reused and zeroed.
-		if (m_InfluenceMapping == null || m_InfluenceMapping.Length != Map.Instance.SizeX * Map.Instance.SizeZ)
+		if (m_InfluenceMapping == null || m_InfluenceMapping.GetLength(0) != Map.Instance.SizeX || m_InfluenceMapping.GetLength(1) != Map.Instance.SizeZ)
 		{
 			m_InfluenceMapping = new InfluenceKey[Map.Instance.SizeX, Map.Instance.SizeZ];
 			for (int x = 0; x < Map.Instance.SizeX; ++x)

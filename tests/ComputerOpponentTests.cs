@@ -31,7 +31,10 @@ public class ComputerOpponentTests
 		// A seed under which its factory's draw lets it produce on its first turn
 		EngineHost.SetRandomSeed(6);
 		TestHost.Start();
-		TestHost.Run("wait 7\nclick B_Campaign\nwait 0.5\nclick B_Campaign_FR\nwait 0.5\nclick C_Map_Button 1\nclick B_Validate\nwait 8\nclick B_Continue\nwait 1\nclick B_QuitTutorial\nwait 2\nclick S_Sandglass");
+		TestHost.Run("wait 7\nclick B_Campaign\nwait 0.5\nclick B_Campaign_FR\nwait 0.5\nclick C_Map_Button 1\nclick B_Validate\nwait 8\nclick B_Continue\nwait 1\nclick B_QuitTutorial\nwait 2");
+		// Enough with its income (150) for an artillery, as it has its two infantry already
+		GameManager.Instance.Player2.ChangeResources(50);
+		TestHost.Run("click S_Sandglass");
 		Brain brain = GameManager.Instance.Player2.ComputerBrain;
 		bool thinking = brain.IsThinking;
 		bool back = HostGame.WaitFor(() => GameManager.Instance.CurrentTurn == 2, 30.0f);
@@ -44,10 +47,10 @@ public class ComputerOpponentTests
 		Assert.Contains("unit DE Infantry Infantry_DE_4.3 case 2.3_Plain-Summer-0 strength 1/10", screen);
 		Assert.Contains("unit FR Infantry Infantry_FR_1.3 case 1.3_Plain-Summer-0 strength 4/10", screen);
 		Assert.Contains("unit DE ArtilleryLight ArtilleryLight_DE_5.0 case 3.0_Plain-Summer-0", screen);
-		// The free city is taken, an infantry bought with its income (150) in its factory
+		// The free city is taken, an artillery bought in its factory
 		Assert.Contains("building 3.4_City_1-Summer-0 DE City strength 8/8 garrison 1\n  garrisoned DE Infantry Infantry_DE_4.1 ", screen);
-		Assert.Contains("building 5.4_Factory_1-Summer-0 DE Factory strength 8/8 garrison 1\n  garrisoned DE Infantry Infantry_DE_0 ", screen);
-		Assert.Contains("L_Nom: PLAYERNAME_DE\n  L_Resources: 50\n", screen);
+		Assert.Contains("building 5.4_Factory_1-Summer-0 DE Factory strength 8/8 garrison 1\n  garrisoned DE ArtilleryLight ArtilleryLight_DE_0 ", screen);
+		Assert.Contains("L_Nom: PLAYERNAME_DE\n  L_Resources: 0\n", screen);
 	}
 
 	/// <summary>
