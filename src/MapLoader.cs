@@ -88,7 +88,7 @@ public class MapLoader : MonoBehaviour
 			// A destroyed instance tests false, which triggers a new scene search.
 			if (s_Instance)
 				return s_Instance;
-			s_Instance = FindObjectOfType<MapLoader>() as MapLoader;
+			s_Instance = FindObjectOfType<MapLoader>();
 			return s_Instance; 
 		}
 	}
