@@ -55,6 +55,6 @@ public class SquadronStateRepair : State<Squadron>
 		m_FSM.transform.localEulerAngles = m_OldSquadronEulerAngles;
 
 		// The repair lands only on End, after the state finishes.
-		m_ToRepair.Repair( 1 );
+		m_ToRepair.Repair( Building.REPAIR_VALUE );
 	}
 }
