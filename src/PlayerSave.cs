@@ -9,7 +9,7 @@ public class PlayerSave
 	/// <summary>
 	/// Five fixed slots; an empty slot is null until SaveGame fills it.
 	/// </summary>
-	private	GameSave[]	m_GameSaves = new GameSave[5];
+	private	GameSave[]	m_GameSaves = new GameSave[SaveManager.MAX_MAP_SAVE];
 	
 	public PlayerSave ()
 	{
