@@ -88,7 +88,7 @@ public class SquadronStateAttack : State<Squadron>
 				}
 				if( AttackAngle > 270 || AttackAngle < 90 )
 				{
-					BaseAttack += 15;
+					BaseAttack += Squadron.REAR_ATTACK_BONUS;
 				}
 			}
 
@@ -112,16 +112,16 @@ public class SquadronStateAttack : State<Squadron>
 					}
 				}
 			}
-			Armor += ( NumEnemies - NumFriends ) * 5;
+			Armor += ( NumEnemies - NumFriends ) * Squadron.SURROUNDING_ALLIES_BONUS;
 
 			// range malus
-			BaseAttack -= ( Distance - 1 ) * 5;
+			BaseAttack -= ( Distance - 1 ) * Squadron.DISTANCE_PENALTY;
 
 			// ----------------------
 			// --- Final calculation
 			// ----------------------
 
-			_FinalThisAttack = BaseAttack + Random.Range( 0, 20 );
+			_FinalThisAttack = BaseAttack + Random.Range( 0, Squadron.RANDOM_BONUS );
 			_FinalOpponentDefense = Armor;
 		}
 	}
@@ -189,7 +189,7 @@ public class SquadronStateAttack : State<Squadron>
 		base.Update();
 
 		// Matches the 3.5s reset used by the per-element timers.
-		if( Duration >= 3.5f )
+		if( Duration >= Squadron.ATTACK_DURATION )
 		{
 			m_FSM.EndAttack( m_IsAttacking, m_NumKills );
 		}
