@@ -224,7 +224,7 @@ public class Case : MonoBehaviour
     public void CheckCustomCasesPosition()
     {
         // Force layer
-        int SavedLayerMask = this.gameObject.layer;
+        int SavedLayer = this.gameObject.layer;
         // The layer is forced to Map so the raycasts can hit this object whatever layer it had; it
         // is put back at the end.
         this.gameObject.layer = LayerMask.NameToLayer("Map");
@@ -251,7 +251,7 @@ public class Case : MonoBehaviour
         RaycastCustomPosition(PosX, PosZ);
         HexagonHelper.HexagonLoopAroundPositionInsideOutside(PosX, PosZ, CustomNumCases, RaycastCustomPosition);
 
-        this.gameObject.layer = SavedLayerMask;
+        this.gameObject.layer = SavedLayer;
     }
 
     // Interface
