@@ -73,21 +73,21 @@ public class SquadronPathNode : IEquatable<SquadronPathNode>, IComparable<Squadr
 
     public void Reverse()
     {
-        SquadronPathNode tmp1 = null, tmp2 = this, tmp3 = null;
+        SquadronPathNode formerParent = null, current = this, formerChild = null;
 
         // Flips the chain from this node to the root. This node becomes the root and each former
         // parent points to its former child. Children and interconnection lists along the chain
         // are cleared.
         do
         {
-            tmp2.ChildrenNode.Clear();
-            tmp2.InterconnectionChildrenNode.Clear();
-            tmp1 = tmp2.ParentNode;
-            tmp2.ParentNode = tmp3;
-            tmp3 = tmp2;
-            tmp2 = tmp1;
+            current.ChildrenNode.Clear();
+            current.InterconnectionChildrenNode.Clear();
+            formerParent = current.ParentNode;
+            current.ParentNode = formerChild;
+            formerChild = current;
+            current = formerParent;
         }
-        while (tmp2 != null);
+        while (current != null);
     }
 
     public void Interconnect(SquadronPathNode _InterconnectNode)
