@@ -59,12 +59,12 @@ public class AIPathNode : IEquatable<AIPathNode>, IComparable<AIPathNode>
 
         while (current != null && distance != 0)
         {
-            int tmp = HexagonHelper.GetDistance(_PosX, _PosZ, current.PosX, current.PosZ);
+            int nodeDistance = HexagonHelper.GetDistance(_PosX, _PosZ, current.PosX, current.PosZ);
             // Ties in distance go to the node with the larger G. The loop stops as soon as a node
             // sits on the position. This node is always checked, so the result is never -1.
-            if (distance == -1 || tmp < distance || (tmp == distance && current.G > lastG))
+            if (distance == -1 || nodeDistance < distance || (nodeDistance == distance && current.G > lastG))
             {
-                distance = tmp;
+                distance = nodeDistance;
                 lastG = current.G;
                 _ClosestNode = current;
             }
