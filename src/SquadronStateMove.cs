@@ -91,9 +91,9 @@ public class SquadronStateMove : State<Squadron>
 		{
 			Vector3 Goal = m_Path[m_CurrentNode].NodeCase.transform.position;
 			Goal.y += m_Path[m_CurrentNode].NodeCase.YModifier;
-			Vector3 CurrentPosition = Goal - m_FSM.transform.position;
+			Vector3 VectorToGoal = Goal - m_FSM.transform.position;
 			// Within about 0.22 units the node counts as reached.
-			bool IsMoving = ( CurrentPosition.sqrMagnitude > 0.05f );
+			bool IsMoving = ( VectorToGoal.sqrMagnitude > 0.05f );
 			if ( IsMoving == false )
 			{
 				m_CurrentNode++;
@@ -167,11 +167,11 @@ public class SquadronStateMove : State<Squadron>
 			{
 				if( IsMoving == true )
 				{
-					CurrentPosition.Normalize();
-					m_FSM.transform.position += CurrentPosition * Time.deltaTime * m_FSM.Skills.MoveSpeed;
-					CurrentPosition.y = 0.0f;
+					VectorToGoal.Normalize();
+					m_FSM.transform.position += VectorToGoal * Time.deltaTime * m_FSM.Skills.MoveSpeed;
+					VectorToGoal.y = 0.0f;
 					// Y is zeroed so the squad turns only around the vertical axis.
-					m_FSM.transform.rotation = Quaternion.LookRotation( CurrentPosition ); 
+					m_FSM.transform.rotation = Quaternion.LookRotation( VectorToGoal ); 
 				}
 			}
 		}
