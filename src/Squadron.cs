@@ -1372,7 +1372,7 @@ public class Squadron : FSM<Squadron>, IEnumerable<Squadron>, ISaveInfo<Squadron
     public int GetBaseAttackValue(eMovementType _MovementType)
     {
         // Compute strength percentage
-        float fStrengthRatio = ((float)CurrentStrength / (float)Skills.Strength);
+        float fStrengthRatio = ((float)CurrentStrength / Skills.Strength);
 
         // Compute attack bonus (this already integrates player upgrades)
         int fValue = CurrentAttackBonus;
