@@ -1375,27 +1375,27 @@ public class Squadron : FSM<Squadron>, IEnumerable<Squadron>, ISaveInfo<Squadron
         float fStrengthRatio = ((float)CurrentStrength / Skills.Strength);
 
         // Compute attack bonus (this already integrates player upgrades)
-        int fValue = CurrentAttackBonus;
+        int AttackValue = CurrentAttackBonus;
 
         // Add attack depending on defender's type
         if (_MovementType == eMovementType.Air)
-            fValue += Skills.AirFirepower;
+            AttackValue += Skills.AirFirepower;
         else if (_MovementType == eMovementType.Ground)
-            fValue += Skills.GroundFirepower;
+            AttackValue += Skills.GroundFirepower;
         else if (_MovementType == eMovementType.Sea)
-            fValue += Skills.SeaFirepower;
+            AttackValue += Skills.SeaFirepower;
 
         // Firepower and level bonus scale down with remaining strength, but the terrain modifier
         // added next is not scaled. Example: bonus 2, firepower 10, strength 6 of 10 gives
         // (int)(12 * 0.6) = 7.
-        fValue = (int)(fValue * fStrengthRatio);
+        AttackValue = (int)(AttackValue * fStrengthRatio);
 
         // Add attack depending on attacker's case IF IT IS a ground unit
         if (Informations.MovementType == eMovementType.Ground && LinkedCase != null)
-        { fValue += LinkedCase.GroundAttackModifier; }
+        { AttackValue += LinkedCase.GroundAttackModifier; }
 
         // Return attack value alongside any modifier
-        return fValue;
+        return AttackValue;
     }
 
     /// <summary>
@@ -1405,14 +1405,14 @@ public class Squadron : FSM<Squadron>, IEnumerable<Squadron>, ISaveInfo<Squadron
     public int GetBaseDefenseValue()
     {
         // Compute defense bonus (this already integrates player upgrades)
-        int fValue = Skills.Armor + CurrentDefenseBonus;
+        int DefenseValue = Skills.Armor + CurrentDefenseBonus;
 
         // Add defense depending on attacker's case IF IT IS a ground unit
         if (Informations.MovementType == eMovementType.Ground && LinkedCase != null)
-        { fValue += LinkedCase.GroundDefenseModifier; }
+        { DefenseValue += LinkedCase.GroundDefenseModifier; }
 
         // Return attack value alongside any modifier
-        return fValue;
+        return DefenseValue;
     }
     #endregion
 
