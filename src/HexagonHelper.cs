@@ -26,8 +26,8 @@ public static class HexagonHelper
 		if ( _PosZ % 2 == 0 )
 			_Position.x = _PosX;
 		else
-			_Position.x = (float)_PosX + 0.5f;
-		_Position.z = (float)_PosZ * Z_TILED_TO_GLOBAL;
+			_Position.x = _PosX + 0.5f;
+		_Position.z = _PosZ * Z_TILED_TO_GLOBAL;
 	}
 
 	public static void ComputePositionFromGlobal( Vector3 _Position, out int _PosX, out int _PosZ )
@@ -50,7 +50,7 @@ public static class HexagonHelper
 
 	public static float ComputeRotationFromTiled( int _Rotation )
 	{
-		return 30f + ( (float)_Rotation * 60f );
+		return 30f + ( _Rotation * 60f );
 	}
 
 	// cube is X Y Z
