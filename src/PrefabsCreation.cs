@@ -43,7 +43,7 @@ public static class PrefabsCreation
 	{
 		// Day 2 rather than 1 so a skin appearing on the 1st of that month compares as strictly
 		// earlier and is chosen.
-		System.DateTime d = new System.DateTime(_CampaignYear, _CampaignMonth, 2); // Prevent timezones reset dates
+		System.DateTime campaignDate = new System.DateTime(_CampaignYear, _CampaignMonth, 2); // Prevent timezones reset dates
 		GameObject squadronPrefab =  PrefabsCreation.LoadSquadronPrefab(_Type, ref _Country);
 		if (squadronPrefab != null)
 		{
@@ -56,10 +56,10 @@ public static class PrefabsCreation
 				return null;
 			}
 			
-			System.DateTime r = new System.DateTime(defaultSquad.Informations.AppearingYear, defaultSquad.Informations.AppearingMonth, 1);
+			System.DateTime appearingDate = new System.DateTime(defaultSquad.Informations.AppearingYear, defaultSquad.Informations.AppearingMonth, 1);
 			// A unit whose appearing date is not before the campaign date yields null, though a
 			// prefab exists.
-			if(r.CompareTo(d) < 0)
+			if(appearingDate.CompareTo(campaignDate) < 0)
 			{
 				Squadron.Skin thatSkin = defaultSquad.NextSkin;
 				
@@ -67,11 +67,11 @@ public static class PrefabsCreation
 				// skin available at the campaign date wins.
 				while( thatSkin != null && thatSkin.SkinPrefab != null )
 				{
-					System.DateTime q = new System.DateTime(thatSkin.AppearingYear, thatSkin.AppearingMonth, 1);
-					if(q.CompareTo(d) < 0)
+					System.DateTime skinDate = new System.DateTime(thatSkin.AppearingYear, thatSkin.AppearingMonth, 1);
+					if(skinDate.CompareTo(campaignDate) < 0)
 					{
 						squadronPrefab = thatSkin.SkinPrefab;
-						Debug.Log ("Squadron prefab loaded for squadron type " + _Type + " from country " + _Country + " will used next skin " + squadronPrefab.name + " from " + q);
+						Debug.Log ("Squadron prefab loaded for squadron type " + _Type + " from country " + _Country + " will used next skin " + squadronPrefab.name + " from " + skinDate);
 						defaultSquad = squadronPrefab.GetComponent<Squadron>();
 						
 						if(defaultSquad == null)
