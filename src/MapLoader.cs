@@ -36,9 +36,8 @@ public class MapLoader : MonoBehaviour
         {
 			// True while either request exists and is not done: the map is requested first, then
 			// the camera.
-			bool IsBeingLoaded = m_MapRequest != null && !m_MapRequest.isDone ||
-								 m_CameraRequest != null && !m_CameraRequest.isDone;
-            return IsBeingLoaded;
+			return m_MapRequest != null && !m_MapRequest.isDone ||
+				   m_CameraRequest != null && !m_CameraRequest.isDone;
         }
     }
 	
