@@ -77,7 +77,7 @@ public class HudManager : MonoBehaviour
 			// and searched for again.
 			if (s_Instance)
 				return s_Instance;
-			s_Instance = FindObjectOfType<HudManager>() as HudManager;
+			s_Instance = FindObjectOfType<HudManager>();
 			return s_Instance;
 		}
 	}
@@ -149,11 +149,11 @@ public class HudManager : MonoBehaviour
 		CursorSelection.Instance.ChangeState<DefaultStateWait<CursorSelection>>();
 
 		// we need to setup the HUD for each unit on the map
-		Squadron[] listUnits = FindObjectsOfType<Squadron>() as Squadron[];
+		Squadron[] listUnits = FindObjectsOfType<Squadron>();
 		foreach (Squadron unit in listUnits)
 			CreateHudFor(unit);
 
-		Building[] listBuildings = FindObjectsOfType<Building>() as Building[];
+		Building[] listBuildings = FindObjectsOfType<Building>();
 		foreach (Building building in listBuildings)
 			CreateHudFor(building);
 
