@@ -194,6 +194,6 @@ public class UIBuildingHud : MonoBehaviour
 	{
 		m_NbUnitDisplayed = _newAmount;
 		// Fill ratio clamped to 0..1, e.g. 3 units in a garrison of 4 gives 0.75.
-		m_GarrisonTracker.value = Mathf.Clamp01((float)_newAmount / (float)Mathf.Max(1, m_Building.Informations.MaxGarrison));
+		m_GarrisonTracker.value = Mathf.Clamp01((float)_newAmount / Mathf.Max(1, m_Building.Informations.MaxGarrison));
 	}
 }

@@ -163,7 +163,7 @@ public class UIMultiplayerScore : MonoBehaviour
         if (_Time < Time.deltaTime)
             m_Step[_NumPlayer] = _To;
         else
-            m_Step[_NumPlayer] = (int)((float)(_To) / (_Time / Time.deltaTime));
+            m_Step[_NumPlayer] = (int)(_To / (_Time / Time.deltaTime));
 
         // A small score over a long time rounds to 0, which would never finish, so the step is at
         // least 1.

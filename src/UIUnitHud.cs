@@ -236,7 +236,7 @@ public class UIUnitHud : MonoBehaviour
             return;
         m_NumTransportedDisplayed = _NewNumTransported;
         // Load is shown as a fraction of the transport capacity, e.g. 2 of 4 gives 0.5.
-        m_SquadTransport.value = (float)(_NewNumTransported) / (float)(m_Unit.Skills.MaxUnitTransport);
+        m_SquadTransport.value = (float)(_NewNumTransported) / m_Unit.Skills.MaxUnitTransport;
     }
 
     // Updates the action point from the GameManager point of view
