@@ -2,7 +2,7 @@ using UnityEngine;
 
 /*
  * CLASS : UIMultiplayerOptions
- * DESC : Contient les param√®tres de la partie multi-joueurs √† cr√©er
+ * DESC : Contient les paramètres de la partie multi-joueurs à créer
  *			 Est controlle par l'Objet "MultiplayerOptionsWindow" qui contient aussi les differentes zones interactives.
  */
 
