@@ -25,8 +25,8 @@ public class UIMapScrollView : MonoBehaviour
     {
         if (MenuManager.Root != null)
         {
-            UIMapScrollView[] lAllSaves = MenuManager.Root.GetComponentsInChildren<UIMapScrollView>(true);
-            foreach (UIMapScrollView lScrollView in lAllSaves)
+            UIMapScrollView[] lAllScrollViews = MenuManager.Root.GetComponentsInChildren<UIMapScrollView>(true);
+            foreach (UIMapScrollView lScrollView in lAllScrollViews)
             {
                 lScrollView.UpdateMapButtons();
             }
