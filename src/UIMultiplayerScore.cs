@@ -24,7 +24,7 @@ public class UIMultiplayerScore : MonoBehaviour
     private UIToggleSprite m_Ribbon;
 
     private bool m_IsInitialised = false;
-    private int m_Running = 0;
+    private int m_NumFinished = 0;
 
     private void Awake()
     {
@@ -43,7 +43,7 @@ public class UIMultiplayerScore : MonoBehaviour
         for (int i = 0; i < 2; ++i)
             m_CurrentCounts[i] = 0;
 
-        m_Running = 0;
+        m_NumFinished = 0;
     }
 
     // Orders:
@@ -134,16 +134,16 @@ public class UIMultiplayerScore : MonoBehaviour
     // Updates the counters
     private void Update()
     {
-        m_Running = 0;
+        m_NumFinished = 0;
         for (int i = 0; i < 2; ++i)
         {
             if (UpdatePlayer(i))
-                ++m_Running;
+                ++m_NumFinished;
         }
 
         // Both counters must report done in the same frame; only then does the count end and
         // onCountEnd fire once.
-        if (m_Running >= 2)
+        if (m_NumFinished >= 2)
         {
             enabled = false;
             EventDelegate.Execute(onCountEnd);
@@ -221,7 +221,7 @@ public class UIMultiplayerScore : MonoBehaviour
 
         for (int i = 0; i < 2; ++i)
             m_CurrentCounts[i] = m_From[i];
-        m_Running = 0;
+        m_NumFinished = 0;
 
         enabled = true;
 
