@@ -181,17 +181,17 @@ public class UISubtitles : MonoBehaviour
 				int x;
 				if (Int32.TryParse(line, out x))
 				{
-					string time1 = string.Empty;
-					string time2 = string.Empty;
+					string startTime = string.Empty;
+					string endTime = string.Empty;
 					
 					line = reader.ReadLine();
 					if (line != null)
 					{
 						int tId = line.IndexOf(" --> ");
 						// A time line without " --> " makes tId -1, and Substring then throws.
-						time1 = line.Substring(0, tId);
+						startTime = line.Substring(0, tId);
 						
-						time2 = line.Substring(tId + 5);
+						endTime = line.Substring(tId + 5);
 						
 						string l_text = line = reader.ReadLine();
 						
@@ -201,7 +201,7 @@ public class UISubtitles : MonoBehaviour
 							// not options, it becomes the next loop line, which is usually blank
 							// or the next index.
 							string l_options = line = reader.ReadLine();
-							m_Subtitles.Add(new SubtitleInfo(time1, time2, l_text, l_options));
+							m_Subtitles.Add(new SubtitleInfo(startTime, endTime, l_text, l_options));
 							
 							if (m_Subtitles[m_Subtitles.Count - 1].HasOptions)
 							{
