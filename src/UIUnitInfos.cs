@@ -111,18 +111,18 @@ public class UIUnitInfos : MonoBehaviour {
         if (DisplayDefaultValues)
         {
             // A unit with no range in a domain shows "-" for that attack, whatever its firepower.
-            FormatAttackLabel(m_GroundAttack, (_Unit.Skills.GroundMaxRange > 0) ? _Unit.Skills.GroundFirepower : 0, 20);
-            FormatAttackLabel(m_AirAttack, (_Unit.Skills.AirMaxRange > 0) ? _Unit.Skills.AirFirepower : 0, 20);
-            FormatAttackLabel(m_SeaAttack, (_Unit.Skills.SeaMaxRange > 0) ? _Unit.Skills.SeaFirepower : 0, 20);
+            FormatAttackLabel(m_GroundAttack, (_Unit.Skills.GroundMaxRange > 0) ? _Unit.Skills.GroundFirepower : 0, Squadron.RANDOM_BONUS);
+            FormatAttackLabel(m_AirAttack, (_Unit.Skills.AirMaxRange > 0) ? _Unit.Skills.AirFirepower : 0, Squadron.RANDOM_BONUS);
+            FormatAttackLabel(m_SeaAttack, (_Unit.Skills.SeaMaxRange > 0) ? _Unit.Skills.SeaFirepower : 0, Squadron.RANDOM_BONUS);
 
             if (m_Armor)
                 m_Armor.text = _Unit.Skills.Armor.ToString();
         }
         else
         {
-            FormatAttackLabel(m_GroundAttack, (_Unit.Skills.GroundMaxRange > 0) ? _Unit.GetBaseAttackValue(Squadron.eMovementType.Ground) : 0, 20);
-            FormatAttackLabel(m_AirAttack, (_Unit.Skills.AirMaxRange > 0) ? _Unit.GetBaseAttackValue(Squadron.eMovementType.Air) : 0, 20);
-            FormatAttackLabel(m_SeaAttack, (_Unit.Skills.SeaMaxRange > 0) ? _Unit.GetBaseAttackValue(Squadron.eMovementType.Sea) : 0, 20);
+            FormatAttackLabel(m_GroundAttack, (_Unit.Skills.GroundMaxRange > 0) ? _Unit.GetBaseAttackValue(Squadron.eMovementType.Ground) : 0, Squadron.RANDOM_BONUS);
+            FormatAttackLabel(m_AirAttack, (_Unit.Skills.AirMaxRange > 0) ? _Unit.GetBaseAttackValue(Squadron.eMovementType.Air) : 0, Squadron.RANDOM_BONUS);
+            FormatAttackLabel(m_SeaAttack, (_Unit.Skills.SeaMaxRange > 0) ? _Unit.GetBaseAttackValue(Squadron.eMovementType.Sea) : 0, Squadron.RANDOM_BONUS);
 
             if (m_Armor)
                 m_Armor.text = _Unit.GetBaseDefenseValue().ToString();
