@@ -298,7 +298,7 @@ public class BrainStateMove : State<Brain>
                             }
                             else
                             {
-                                float damagedRatio = (float)currentSquad.CurrentStrength / (float)currentSquad.Skills.Strength;
+                                float damagedRatio = (float)currentSquad.CurrentStrength / currentSquad.Skills.Strength;
                                 Vector3 moveTowardCurrentSquadVector = currentSquad.LinkedCase.transform.position - _CurrentSquadron.LinkedCase.transform.position;
                                 consolidationVector += damagedRatio * moveTowardCurrentSquadVector;
                             }
@@ -462,7 +462,7 @@ public class BrainStateMove : State<Brain>
                             // strength ratio term is at most 1 and its cast truncates toward zero,
                             // so in practice it adds only the flat 100.
                             currentScore += 150 + (int)(100f * transporter.NumGarrisonedUnits() / transporter.Skills.MaxUnitTransport);
-                            currentScore += 100 + (int)((float)_CurrentSquadron.CurrentStrength / (float)_CurrentSquadron.Skills.Strength);
+                            currentScore += 100 + (int)((float)_CurrentSquadron.CurrentStrength / _CurrentSquadron.Skills.Strength);
                         }
                     }
                 }
@@ -491,7 +491,7 @@ public class BrainStateMove : State<Brain>
                 // The target bonus is scaled by the ratio of our strength to the target's
                 // strength, so weak targets are worth more. A target with 0 strength would divide
                 // by zero.
-                currentScore += (int)((float)caseScore * (float)_CurrentSquadron.CurrentStrength / (float)currentSquadComponent.CurrentStrength);
+                currentScore += (int)((float)caseScore * _CurrentSquadron.CurrentStrength / currentSquadComponent.CurrentStrength);
 
                 Quaternion lookAt = Quaternion.LookRotation(currentSquadComponent.transform.position - _CurrentNode.NodeCase.transform.position);
                 // The bonus applies when our approach direction is within 90° of the target's

@@ -198,7 +198,7 @@ public class BrainStateMove_v1 : State<Brain>
 			// Weighted by the strength ratio. For example, alliesValue 15 at strengths 6 against 3
 			// gives 30.
 			score += (int)((float)alliesValue * _CurrentSquadron.CurrentStrength / currSquadron.CurrentStrength);
-			_DEBUG += "\nAttackable " + (float)(_CurrentSquadron.CurrentStrength) / (float)(currSquadron.CurrentStrength) + " Allies " + alliesValue + " => " + ((int)((float)alliesValue * _CurrentSquadron.CurrentStrength / currSquadron.CurrentStrength)) + " : " + score;
+			_DEBUG += "\nAttackable " + (float)(_CurrentSquadron.CurrentStrength) / currSquadron.CurrentStrength + " Allies " + alliesValue + " => " + ((int)((float)alliesValue * _CurrentSquadron.CurrentStrength / currSquadron.CurrentStrength)) + " : " + score;
 
 			Quaternion	currRotation = Quaternion.LookRotation(currSquadron.transform.position - _CurrentNode.NodeCase.transform.position);
 			int			movingRotationToSquadron = Mathf.RoundToInt(currSquadron.transform.localEulerAngles.y - currRotation.eulerAngles.y);

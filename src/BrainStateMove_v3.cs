@@ -309,7 +309,7 @@ public class BrainStateMove_v3 : State<Brain>
                         // modifier of 1 and 5 points left, 4 - 1 + 1 = 4 < 5, so the unit is
                         // reachable. Nodes that are full water never count, because units cannot
                         // board there.
-                        if (distCurToSquad - 1 + (int)_CurrentSquadron.LinkedCase.MoveModifier < squadActPoints1 &&
+                        if (distCurToSquad - 1 + _CurrentSquadron.LinkedCase.MoveModifier < squadActPoints1 &&
                             !_CurrentNode.NodeCase.name.Contains("Water360") &&
                             !_CurrentNode.NodeCase.name.Contains("Deepwater"))
                         {
@@ -415,7 +415,7 @@ public class BrainStateMove_v3 : State<Brain>
                         {
                             numAlliedSquads++;
 
-                            if (distCurToSquad - 1 + (int)_CurrentSquadron.LinkedCase.MoveModifier < squadActPoints1)
+                            if (distCurToSquad - 1 + _CurrentSquadron.LinkedCase.MoveModifier < squadActPoints1)
                             {
                                 numAlliedSquadsReachable++;
                             }
@@ -423,7 +423,7 @@ public class BrainStateMove_v3 : State<Brain>
                             {
                                 // Unreachable hurt units pull the vehicle toward them, weighted by
                                 // their remaining strength fraction.
-                                float weight = (float)squad.CurrentStrength / (float)squad.Skills.Strength;
+                                float weight = (float)squad.CurrentStrength / squad.Skills.Strength;
 
                                 Vector3 toMoving = squad.LinkedCase.transform.position - _CurrentSquadron.LinkedCase.transform.position;
                                 goingToMove2 += weight * toMoving;
@@ -568,8 +568,8 @@ public class BrainStateMove_v3 : State<Brain>
             _DEBUG += "\nAttackable 25 * " + dotForMove1 + " => " + (int) (25 * dotForMove1) + " : " + score;
 
             // modifier
-            score += (int)_CurrentNode.NodeCase.GroundAttackModifier;
-            score += (int)_CurrentNode.NodeCase.GroundDefenseModifier;
+            score += _CurrentNode.NodeCase.GroundAttackModifier;
+            score += _CurrentNode.NodeCase.GroundDefenseModifier;
 
             _DEBUG += "\nModifier : " + _CurrentNode.NodeCase.GroundAttackModifier + "/" + _CurrentNode.NodeCase.GroundDefenseModifier + " : " + score;
 
@@ -711,9 +711,9 @@ public class BrainStateMove_v3 : State<Brain>
 
                 // Scaled by the strength ratio. With 7 allies-weight-free strength against a
                 // target of 5, weight 15 gives 15 * 7 / 5 = 21.
-                score += (int)((float)allies * (float)_CurrentSquadron.CurrentStrength / (float)enemySquad.CurrentStrength);
+                score += (int)((float)allies * _CurrentSquadron.CurrentStrength / enemySquad.CurrentStrength);
 
-                _DEBUG += "\nAttackable " + (float)_CurrentSquadron.CurrentStrength / (float)enemySquad.CurrentStrength  + " Allies " + allies + " => " + (int)((float)allies * (float)_CurrentSquadron.CurrentStrength / (float)enemySquad.CurrentStrength) + " : " + score;
+                _DEBUG += "\nAttackable " + (float)_CurrentSquadron.CurrentStrength / enemySquad.CurrentStrength  + " Allies " + allies + " => " + (int)((float)allies * _CurrentSquadron.CurrentStrength / enemySquad.CurrentStrength) + " : " + score;
 
                 // + 15 if behind the attackable squad
                 Quaternion lookAt = Quaternion.LookRotation(enemySquad.transform.position - _CurrentNode.NodeCase.transform.position);

@@ -146,12 +146,12 @@ public class InfluenceMap
 	{
 		// Example: range 3, 4 total action points, strength 5 of 10 gives 3 + 2 = 5 at the unit's
 		// tile.
-		return _Squad.GetMaxRange() + ((float)_Squad.TotalActionPoints * (float)_Squad.CurrentStrength / _Squad.Skills.Strength);
+		return _Squad.GetMaxRange() + ((float)_Squad.TotalActionPoints * _Squad.CurrentStrength / _Squad.Skills.Strength);
 	}
 
 	private float	GetInfluenceForUnit(Building _Build)
 	{
-		return 1.0f + ((float)_Build.GetComponent<Case>().CustomNumCases * (float)_Build.CurrentStrength / _Build.Informations.Strength);
+		return 1.0f + ((float)_Build.GetComponent<Case>().CustomNumCases * _Build.CurrentStrength / _Build.Informations.Strength);
 	}
 
 	public void		CreateMap()
