@@ -268,7 +268,7 @@ public class BrainStateMove_v2 : State<Brain>
             _DEBUG += "\nClose to the end ? " + (MoveToEnd / 2.0f) + " => " + MoveToEnd;
 
             MoveToEnd *= ((NodeDistance.NumMoves * NodeDistance.NumMoves) / CaseDistanceFromPath);
-            _DEBUG += "\nBase NumMovesÂ² " + (NodeDistance.NumMoves * NodeDistance.NumMoves) + " * Dist => " + (NodeDistance.NumMoves * NodeDistance.NumMoves / CaseDistanceFromPath) + " ==>> " + MoveToEnd;
+            _DEBUG += "\nBase NumMoves² " + (NodeDistance.NumMoves * NodeDistance.NumMoves) + " * Dist => " + (NodeDistance.NumMoves * NodeDistance.NumMoves / CaseDistanceFromPath) + " ==>> " + MoveToEnd;
 
             // The weight depends on the building at the path end. Capturing weighs 1.5 times full
             // strength, a friendly building weighs missing strength (so 0 when healthy), and an
