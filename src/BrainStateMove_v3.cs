@@ -886,7 +886,7 @@ public class BrainStateMove_v3 : State<Brain>
             {
                 List<Squadron> ourMovableSquads = SquadronsManager.Instance.GetSquadronsFromCountry(_CurrentSquadron.Informations.Country);
 
-                int numNonHurtSquads = 0;
+                int numHurtSquads = 0;
 
                 foreach (Squadron squad in ourMovableSquads)
                 {
@@ -896,7 +896,7 @@ public class BrainStateMove_v3 : State<Brain>
                         _CurrentSquadron.CanGarrisonUnit(squad) &&
                         squad.CurrentStrength <= MIN_STRENGTH_TO_HEAL)
                     {
-                        numNonHurtSquads++;
+                        numHurtSquads++;
                     }
                 }
 
@@ -913,7 +913,7 @@ public class BrainStateMove_v3 : State<Brain>
                 // The vehicle retrieves when it is not full and either nobody is hurt anywhere or
                 // hurt units wait while it carries fewer than the minimum.
                 if (!_CurrentSquadron.IsFull &&
-                    ((numHurtUnits == 0 && numNonHurtSquads == 0) || (numHurtUnits < MIN_SQUADRONS_TO_CARRY && numNonHurtSquads > 0)))
+                    ((numHurtUnits == 0 && numHurtSquads == 0) || (numHurtUnits < MIN_SQUADRONS_TO_CARRY && numHurtSquads > 0)))
                 {
                     m_TransportRetrievingUnits.Add(_CurrentSquadron);
                 }
