@@ -63,11 +63,11 @@ public class BrainStateBuilding : State<Brain>
 		desiredSortedUnits.Sort(SortByPriceAndArmor);
 
 
-		List<Squadron> tmpSquadronList = new List<Squadron>();
+		List<Squadron> exitingSquadrons = new List<Squadron>();
 		foreach (Building currentBuilding in m_CurrentPlayerBuildings)
 		{
 			//++ CREATING
-			tmpSquadronList.Clear();
+			exitingSquadrons.Clear();
 			// Each producing building has about a 30% chance per turn to try building units.
 			if (currentBuilding.CanProduce() == true && Random.Range(0.0f, 1.0f) >= RANDOM_PRODUCE)
 			{
@@ -111,10 +111,10 @@ public class BrainStateBuilding : State<Brain>
 					currSquad.HealSquadron();
 				}
 				else
-					tmpSquadronList.Add(currSquad);
+					exitingSquadrons.Add(currSquad);
 			}
 			//++ MOVING
-			foreach (Squadron currSquad in tmpSquadronList)
+			foreach (Squadron currSquad in exitingSquadrons)
 			{
 				// Contains prevents duplicates, since the list already holds all of the side's
 				// squadrons.
