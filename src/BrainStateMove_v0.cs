@@ -163,14 +163,14 @@ public class BrainStateMove_v0 : State<Brain>
 					tiledNodeList = _CurrentSquadron.GetReachableNodes();
 					for (int i = 0; i < tiledNodeList.Count; ++i)
 					{
-						AIPathNode	tmp;
-						int			nbMove = bestAINode.GetCaseDistanceFromPath(tiledNodeList[i], out tmp);
+						AIPathNode	closestAINode;
+						int			nbMove = bestAINode.GetCaseDistanceFromPath(tiledNodeList[i], out closestAINode);
 
 						// A node is kept only if its path node is no earlier on the path (G) than
 						// the squadron's current one. Ties on move count go to the node further
 						// along.
-						if ((squadronDistToHQ > 0 && tmp.G >= currentAINode.G) &&
-							(bestMovingNodeIndex == -1 || nbMove < bestMovingAINodeNbMoves || (bestMovingAINodeNbMoves == nbMove && tmp.G > bestMovingAINode.G))
+						if ((squadronDistToHQ > 0 && closestAINode.G >= currentAINode.G) &&
+							(bestMovingNodeIndex == -1 || nbMove < bestMovingAINodeNbMoves || (bestMovingAINodeNbMoves == nbMove && closestAINode.G > bestMovingAINode.G))
 						    )
 						{
 							// When attacking follows and the target is the headquarters, the
@@ -179,7 +179,7 @@ public class BrainStateMove_v0 : State<Brain>
 							{
 								bestMovingNodeIndex = i;
 								bestMovingAINodeNbMoves = nbMove;
-								bestMovingAINode = tmp;
+								bestMovingAINode = closestAINode;
 							}
 						}
 					}
