@@ -407,18 +407,18 @@ public class BrainStateMove_v1 : State<Brain>
 				GUI.color = new Color(1, 0, 0, 1);
 				for (AIPathNode	aiNode = TargetNode; aiNode != null; aiNode = aiNode.ParentNode)
 				{
-					Vector3		tmp = Camera.main.WorldToScreenPoint(aiNode.NodeCase.transform.position);
-					GUI.Button(new Rect(tmp.x - 15, Camera.main.pixelHeight - tmp.y - 20, 30, 20), string.Empty + aiNode.G);
+					Vector3		screenPos = Camera.main.WorldToScreenPoint(aiNode.NodeCase.transform.position);
+					GUI.Button(new Rect(screenPos.x - 15, Camera.main.pixelHeight - screenPos.y - 20, 30, 20), string.Empty + aiNode.G);
 				}
 			}
 
 			GUI.color = Color.white;
 			for (int j = 0; j < DEBUG_ReachableNodes.Count; ++j)
 			{
-				Vector3		tmp = Camera.main.WorldToScreenPoint(DEBUG_ReachableNodesPos[j]);
+				Vector3		screenPos = Camera.main.WorldToScreenPoint(DEBUG_ReachableNodesPos[j]);
 				// The label is the text before the first space, which is the score prefixed in
 				// ComputeNodeScore.
-				if (GUI.Button(new Rect(tmp.x - 15, Camera.main.pixelHeight - tmp.y - 10, 30, 20), DEBUG_ReachableNodes[j].Substring(0, DEBUG_ReachableNodes[j].IndexOf(" "))))
+				if (GUI.Button(new Rect(screenPos.x - 15, Camera.main.pixelHeight - screenPos.y - 10, 30, 20), DEBUG_ReachableNodes[j].Substring(0, DEBUG_ReachableNodes[j].IndexOf(" "))))
 				{
 					DEBUG_SelectedNode = j;
 					Debug.Log(DEBUG_ReachableNodes[DEBUG_SelectedNode]);
