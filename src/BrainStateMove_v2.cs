@@ -251,8 +251,8 @@ public class BrainStateMove_v2 : State<Brain>
             _DEBUG += "\n\n*** Check " + PathNode.NodeCase + " G " + PathNode.G;
             Building BuildingOnPath = PathNode.NodeCase.GetComponent<Building>();
 
-            AIPathNode NodeDistance;
-            float CaseDistanceFromPath = PathNode.GetCaseDistanceFromPath(_CurrentNode.NodeCase, out NodeDistance);
+            AIPathNode ClosestNode;
+            float CaseDistanceFromPath = PathNode.GetCaseDistanceFromPath(_CurrentNode.NodeCase, out ClosestNode);
             // The distance is clamped to at least 1 so that the division below never divides by
             // zero.
             if (CaseDistanceFromPath < 1)
@@ -260,15 +260,15 @@ public class BrainStateMove_v2 : State<Brain>
                 CaseDistanceFromPath = 1;
                 _DEBUG += "\nOn Path";
             }
-            _DEBUG += "\nDistance " + CaseDistanceFromPath + " G " + NodeDistance.G + " Moves " + NodeDistance.NumMoves;
+            _DEBUG += "\nDistance " + CaseDistanceFromPath + " G " + ClosestNode.G + " Moves " + ClosestNode.NumMoves;
 
             // Goes from 0 to 2 as the nearest path node gets closer to the end of the path. 3 of 6
             // moves gives 1.
-            float MoveToEnd = (2.0f * NodeDistance.NumMoves) / PathNode.NumMoves;
+            float MoveToEnd = (2.0f * ClosestNode.NumMoves) / PathNode.NumMoves;
             _DEBUG += "\nClose to the end ? " + (MoveToEnd / 2.0f) + " => " + MoveToEnd;
 
-            MoveToEnd *= ((NodeDistance.NumMoves * NodeDistance.NumMoves) / CaseDistanceFromPath);
-            _DEBUG += "\nBase NumMoves² " + (NodeDistance.NumMoves * NodeDistance.NumMoves) + " * Dist => " + (NodeDistance.NumMoves * NodeDistance.NumMoves / CaseDistanceFromPath) + " ==>> " + MoveToEnd;
+            MoveToEnd *= ((ClosestNode.NumMoves * ClosestNode.NumMoves) / CaseDistanceFromPath);
+            _DEBUG += "\nBase NumMoves² " + (ClosestNode.NumMoves * ClosestNode.NumMoves) + " * Dist => " + (ClosestNode.NumMoves * ClosestNode.NumMoves / CaseDistanceFromPath) + " ==>> " + MoveToEnd;
 
             // The weight depends on the building at the path end. Capturing weighs 1.5 times full
             // strength, a friendly building weighs missing strength (so 0 when healthy), and an
