@@ -294,10 +294,10 @@ public class BrainStateMove_v2 : State<Brain>
             // distance, so distance 4 divides by 2.
             float Modifier = MoveToEnd < 1 ? 0 : CaseDistance * 2;
             // A *2 Dist, +1 or /2
-            float Modifier2 = CaseDistance <= 1 ? 1 : CaseDistance / 2.0f;
+            float Divider = CaseDistance <= 1 ? 1 : CaseDistance / 2.0f;
 
-            Score += (int)((MoveToEnd + Modifier) / Modifier2);
-            _DEBUG += "\nDist " + CaseDistance + " Mod " + Modifier + " / " + Modifier2 + " c/2 " + (CaseDistance/2) + " => " + (int)((MoveToEnd + Modifier) / Modifier2) + " : " + Score;
+            Score += (int)((MoveToEnd + Modifier) / Divider);
+            _DEBUG += "\nDist " + CaseDistance + " Mod " + Modifier + " / " + Divider + " c/2 " + (CaseDistance/2) + " => " + (int)((MoveToEnd + Modifier) / Divider) + " : " + Score;
         }
 
         _DEBUG = Score + " " + _DEBUG;
