@@ -1005,14 +1005,14 @@ public class BrainStateMove_v3 : State<Brain>
     {
         base.Update();
 
-        bool lost = !BuildingsManager.Instance.HasHeadquarters(m_FSM.LinkedPlayer.OpponentSide);
+        bool weHaveWon = !BuildingsManager.Instance.HasHeadquarters(m_FSM.LinkedPlayer.OpponentSide);
 
         if (m_CanNextSquadronMove)
         {
             // End Condition
-            if (lost || m_MovedSquadrons >= m_ActiveSquadrons.Count)
+            if (weHaveWon || m_MovedSquadrons >= m_ActiveSquadrons.Count)
             {
-                if (lost)
+                if (weHaveWon)
                 {
                     m_FSM.ChangeState<DefaultStateWait<Brain>>();
                 }
