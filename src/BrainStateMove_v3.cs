@@ -362,14 +362,14 @@ public class BrainStateMove_v3 : State<Brain>
             else
             {
                 // close to enemy HQ to keep squad there
-                int maxIter = Map.Instance.SizeX > Map.Instance.SizeZ ? Map.Instance.SizeX * Map.Instance.SizeX :
+                int maxCaseDist = Map.Instance.SizeX > Map.Instance.SizeZ ? Map.Instance.SizeX * Map.Instance.SizeX :
                                                                           Map.Instance.SizeZ * Map.Instance.SizeZ;
-                // maxIter is the larger map side squared. For a 20 x 30 map it is 900, so the
+                // maxCaseDist is the larger map side squared. For a 20 x 30 map it is 900, so the
                 // numerator is 810000, and a node 10 units from the HQ adds 8100. Closer nodes
                 // grow fast.
-                score += (int)((maxIter * maxIter) / (enemyHQDist * enemyHQDist));
+                score += (int)((maxCaseDist * maxCaseDist) / (enemyHQDist * enemyHQDist));
 
-                _DEBUG += "\nClose to HQ " + (maxIter * maxIter) + "/" + (enemyHQDist * enemyHQDist) + " => " + (int)((maxIter * maxIter) / (enemyHQDist * enemyHQDist)) + " : " + score;
+                _DEBUG += "\nClose to HQ " + (maxCaseDist * maxCaseDist) + "/" + (enemyHQDist * enemyHQDist) + " => " + (int)((maxCaseDist * maxCaseDist) / (enemyHQDist * enemyHQDist)) + " : " + score;
 
                 // 50 if better in full water
                 if (_CurrentNode.NodeCase.name.Contains("Water360") ||
@@ -519,11 +519,11 @@ public class BrainStateMove_v3 : State<Brain>
                         dist = 0.5f;
                     }
 
-                    int maxIter = Map.Instance.SizeX > Map.Instance.SizeZ ? Map.Instance.SizeX * Map.Instance.SizeX :
+                    int maxCaseDist = Map.Instance.SizeX > Map.Instance.SizeZ ? Map.Instance.SizeX * Map.Instance.SizeX :
                                                                             Map.Instance.SizeZ * Map.Instance.SizeZ;
-                    score += (int)((maxIter * maxIter) / dist);
+                    score += (int)((maxCaseDist * maxCaseDist) / dist);
 
-                    _DEBUG += "\nClose to Building " + (maxIter * maxIter) + "/" + dist + " => " + (int)((maxIter * maxIter) / dist) + " : " + score;
+                    _DEBUG += "\nClose to Building " + (maxCaseDist * maxCaseDist) + "/" + dist + " => " + (int)((maxCaseDist * maxCaseDist) / dist) + " : " + score;
                 }
             }
         }
