@@ -294,7 +294,7 @@ public class BrainStateMove_v3 : State<Brain>
                     // When an attack follows, the attack cost is kept back from the unit's action
                     // points, so a unit only counts as reachable if it can still attack
                     // afterwards.
-                    int squadActPoints1 = m_WillAttackAfter ? squad.CurrentActionPoints - squad.CurrentAttackCost : squad.CurrentActionPoints;
+                    int squadActPoints = m_WillAttackAfter ? squad.CurrentActionPoints - squad.CurrentAttackCost : squad.CurrentActionPoints;
 
                     if (squad != _CurrentSquadron &&
                         squad.Informations.MovementType == Squadron.eMovementType.Ground &&
@@ -309,7 +309,7 @@ public class BrainStateMove_v3 : State<Brain>
                         // modifier of 1 and 5 points left, 4 - 1 + 1 = 4 < 5, so the unit is
                         // reachable. Nodes that are full water never count, because units cannot
                         // board there.
-                        if (distCurToSquad - 1 + _CurrentSquadron.LinkedCase.MoveModifier < squadActPoints1 &&
+                        if (distCurToSquad - 1 + _CurrentSquadron.LinkedCase.MoveModifier < squadActPoints &&
                             !_CurrentNode.NodeCase.name.Contains("Water360") &&
                             !_CurrentNode.NodeCase.name.Contains("Deepwater"))
                         {
@@ -402,7 +402,7 @@ public class BrainStateMove_v3 : State<Brain>
                 {
                     int distCurToSquad = HexagonHelper.GetDistance(squad.LinkedCase, _CurrentNode.NodeCase);
 
-                    int squadActPoints1 = m_WillAttackAfter ? squad.CurrentActionPoints - squad.CurrentAttackCost : squad.CurrentActionPoints;
+                    int squadActPoints = m_WillAttackAfter ? squad.CurrentActionPoints - squad.CurrentAttackCost : squad.CurrentActionPoints;
 
                     // 200 * hurt squad density
                     if (squad != _CurrentSquadron &&
@@ -415,7 +415,7 @@ public class BrainStateMove_v3 : State<Brain>
                         {
                             numAlliedSquads++;
 
-                            if (distCurToSquad - 1 + _CurrentSquadron.LinkedCase.MoveModifier < squadActPoints1)
+                            if (distCurToSquad - 1 + _CurrentSquadron.LinkedCase.MoveModifier < squadActPoints)
                             {
                                 numAlliedSquadsReachable++;
                             }
@@ -541,7 +541,7 @@ public class BrainStateMove_v3 : State<Brain>
             // 25 density enemy squad
             List<Squadron> enemySquads = SquadronsManager.Instance.GetSquadronsFromCountry(m_FSM.LinkedPlayer.OpponentSide);
 
-            Vector3 attackingMove1 = Vector3.zero;
+            Vector3 attackingMove = Vector3.zero;
             Vector3 attackingForward = _CurrentNode.NodeCase.transform.position - _CurrentSquadron.LinkedCase.transform.position;
             attackingForward.Normalize();
 
@@ -553,16 +553,16 @@ public class BrainStateMove_v3 : State<Brain>
                     Vector3 toSquad = squad.LinkedCase.transform.position - _CurrentSquadron.LinkedCase.transform.position;
                     toSquad.Normalize();
 
-                    attackingMove1 += toSquad;
+                    attackingMove += toSquad;
                 }
             }
 
             // The summed direction to attackable enemies, normalized, gives the direction term at
             // most ±25.
-            attackingMove1.Normalize();
-            _DEBUG += "\nAttackable toward " + attackingMove1;
+            attackingMove.Normalize();
+            _DEBUG += "\nAttackable toward " + attackingMove;
 
-            float dotForMove1 = Vector3.Dot(attackingMove1, attackingForward);
+            float dotForMove1 = Vector3.Dot(attackingMove, attackingForward);
             score += (int) (25 * dotForMove1);
 
             _DEBUG += "\nAttackable 25 * " + dotForMove1 + " => " + (int) (25 * dotForMove1) + " : " + score;
