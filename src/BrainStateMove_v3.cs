@@ -215,7 +215,7 @@ public class BrainStateMove_v3 : State<Brain>
             if (m_WillAttackAfter && !_EndMoveSquadron.LinkedCase.name.Contains("Water360") &&
                                                                     !_EndMoveSquadron.LinkedCase.name.Contains("Deepwater"))
             {
-                bool isTransport = _EndMoveSquadron.Informations.Type == Squadron.eType.TransportShip;
+                bool isTransportShip = _EndMoveSquadron.Informations.Type == Squadron.eType.TransportShip;
                 bool isLeaving = m_TransportLeavingUnits.Contains(_EndMoveSquadron);
 
                 // The units to unload are collected first. ExitUnit changes the garrison that is
@@ -226,7 +226,7 @@ public class BrainStateMove_v3 : State<Brain>
                 {
                     // A leaving transport unloads everyone. Otherwise only a supply vehicle
                     // unloads, and only its units that are not hurt, while hurt ones stay aboard.
-                    if (isLeaving || (!isTransport && !squad.IsHurt))
+                    if (isLeaving || (!isTransportShip && !squad.IsHurt))
                     {
                         squadronsToMove.Add(squad);
                     }
