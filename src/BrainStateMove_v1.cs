@@ -302,16 +302,16 @@ public class BrainStateMove_v1 : State<Brain>
 			{
 				if (m_WillAttackAfter == false || _CurrentSquadron.CanMoveAndAttackFromNode(tiledNodeList[i]) == true)
 				{
-					string		nodeValue;
-					int			value = ComputeNodeScore(_CurrentSquadron, tiledNodeList[i], out nodeValue);
+					string		nodeDebug;
+					int			nodeScore = ComputeNodeScore(_CurrentSquadron, tiledNodeList[i], out nodeDebug);
 					DEBUG_ReachableNodesPos.Add(tiledNodeList[i].NodeCase.transform.position);
-					DEBUG_ReachableNodes.Add(nodeValue);
+					DEBUG_ReachableNodes.Add(nodeDebug);
 
 					// Strict > keeps the first node of equal score.
-					if (bestMovingNodeIndex == -1 || value > bestResults)
+					if (bestMovingNodeIndex == -1 || nodeScore > bestResults)
 					{
 						bestMovingNodeIndex = i;
-						bestResults = value;
+						bestResults = nodeScore;
 					}
 				}
 			}
