@@ -388,8 +388,8 @@ public class BrainStateMove_v3 : State<Brain>
         {
             List<Squadron> otherSquads = SquadronsManager.Instance.GetSquadronsFromCountry(_CurrentSquadron.Informations.Country);
 
-            int numAlliedSquads = 0;
-            int numAlliedSquadsReachable = 0;
+            int numHurtSquads = 0;
+            int numHurtSquadsReachable = 0;
 
             Vector3 goingToMove1 = Vector3.zero;
             Vector3 goingToMove2 = Vector3.zero;
@@ -413,11 +413,11 @@ public class BrainStateMove_v3 : State<Brain>
                         // candidates for supply vehicles.
                         if (squad.CurrentStrength <= MIN_STRENGTH_TO_HEAL)
                         {
-                            numAlliedSquads++;
+                            numHurtSquads++;
 
                             if (distCurToSquad - 1 + _CurrentSquadron.LinkedCase.MoveModifier < squadActPoints)
                             {
-                                numAlliedSquadsReachable++;
+                                numHurtSquadsReachable++;
                             }
                             else
                             {
@@ -443,9 +443,9 @@ public class BrainStateMove_v3 : State<Brain>
 
             // The same quadratic idea as for ships, with 200 per squared reachable count. 2 hurt
             // units in reach give 800.
-            score += (200 * numAlliedSquadsReachable * numAlliedSquadsReachable);
+            score += (200 * numHurtSquadsReachable * numHurtSquadsReachable);
 
-            _DEBUG += "\nReachable " + numAlliedSquadsReachable + " => 200 * " + numAlliedSquadsReachable * numAlliedSquadsReachable + " => " + (200 * numAlliedSquadsReachable * numAlliedSquadsReachable) + " : " + score;
+            _DEBUG += "\nReachable " + numHurtSquadsReachable + " => 200 * " + numHurtSquadsReachable * numHurtSquadsReachable + " => " + (200 * numHurtSquadsReachable * numHurtSquadsReachable) + " : " + score;
 
             float dotForMove2 = Vector3.Dot(goingToMove2, supplyForward);
             score += (int)(120 * dotForMove2);
@@ -464,13 +464,13 @@ public class BrainStateMove_v3 : State<Brain>
 
             // While still collecting, no positional term is added. This keeps the vehicle from
             // circling between goals.
-            if (numHurtUnits < MIN_SQUADRONS_TO_CARRY && !_CurrentSquadron.IsFull && numAlliedSquads > 0)
+            if (numHurtUnits < MIN_SQUADRONS_TO_CARRY && !_CurrentSquadron.IsFull && numHurtSquads > 0)
             {
                 _DEBUG += "\nStill needs units";
 
                 // 0 Avoid circular movement
             }
-            else if (numHurtUnits == 0 && numAlliedSquads == 0)
+            else if (numHurtUnits == 0 && numHurtSquads == 0)
             {
                 // influence * 10 : support friends
                 // * 20 : support dangerous zones
