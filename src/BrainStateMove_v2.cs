@@ -203,10 +203,10 @@ public class BrainStateMove_v2 : State<Brain>
                 if (SurroundingCase.LinkedSquadron != null
                     && SurroundingCase.LinkedSquadron.Informations.Country == _CurrentSquadron.Informations.Country)
                 {
-                    int DuelID = m_ActiveSquadrons.IndexOf(SurroundingCase.LinkedSquadron);
+                    int AllyIndex = m_ActiveSquadrons.IndexOf(SurroundingCase.LinkedSquadron);
                     // Only allies earlier in the sorted list have already moved this phase, so
                     // only they count.
-                    if (DuelID != -1 && DuelID < m_CurrentSquadron)
+                    if (AllyIndex != -1 && AllyIndex < m_CurrentSquadron)
                     {
                         Allies += 5; // *2 Enough
                         _DEBUG += "\nMoved squadron " + 5;
