@@ -73,8 +73,8 @@ public class CaseSelection : MonoBehaviour
 	{
 		// Instantiates from Resources each time; the highlight is parented to the tile so it moves
 		// and is destroyed with it.
-		GameObject prefab = Instantiate( Resources.Load<GameObject>( _Prefab ) ) as GameObject;
-		CaseSelection select = prefab.GetComponent<CaseSelection>();
+		GameObject highlight = Instantiate( Resources.Load<GameObject>( _Prefab ) ) as GameObject;
+		CaseSelection select = highlight.GetComponent<CaseSelection>();
 		Vector3 pos = _Parent.transform.position;
 		pos.y = _YUp;
 		select.transform.parent = _Parent.transform;
