@@ -1507,24 +1507,24 @@ public class Squadron : FSM<Squadron>, IEnumerable<Squadron>, ISaveInfo<Squadron
             if (Skills.CombatSquad)
             {
                 // This will always set the attacking squadron state (the one which asked to attack)
-                int MyStrengthLost = 0;
-                int ToAttackStrengthLost = 0;
-                int MyAttackValue = 0;
-                int ToAttackAttackValue = 0;
+                int OpponentAttack = 0;
+                int MyAttack = 0;
+                int OpponentDefense = 0;
+                int MyDefense = 0;
                 if (SquadronToAttack != null)
-                { SquadronToAttack.ChangeState<SquadronStateAttack>().SetupAttack(gameObject, out MyStrengthLost, out ToAttackAttackValue); }
-                // Only after both SetupAttack calls are the lost strengths known, so the
+                { SquadronToAttack.ChangeState<SquadronStateAttack>().SetupAttack(gameObject, out OpponentAttack, out MyDefense); }
+                // Only after both SetupAttack calls are the attacks and defenses known, so the
                 // SetupDefense calls must come after both of them.
-                ChangeState<SquadronStateAttack>().SetupAttack(_ToAttack, out ToAttackStrengthLost, out MyAttackValue);
+                ChangeState<SquadronStateAttack>().SetupAttack(_ToAttack, out MyAttack, out OpponentDefense);
                 if (SquadronToAttack != null)
                 {
-                    SquadronToAttack.GetCurrentState<SquadronStateAttack>().SetupDefense(ToAttackStrengthLost, MyAttackValue);
+                    SquadronToAttack.GetCurrentState<SquadronStateAttack>().SetupDefense(MyAttack, OpponentDefense);
                 }
                 if (BuildingToAttack != null)
                 {
-                    BuildingToAttack.SetupDefense(ToAttackStrengthLost, MyAttackValue);
+                    BuildingToAttack.SetupDefense(MyAttack, OpponentDefense);
                 }
-                GetCurrentState<SquadronStateAttack>().SetupDefense(MyStrengthLost, ToAttackAttackValue);
+                GetCurrentState<SquadronStateAttack>().SetupDefense(OpponentAttack, MyDefense);
             }
 
             // Attack Trench / Heal allied unit
