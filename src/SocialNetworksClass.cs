@@ -3,7 +3,7 @@ using UnityEngine;
 public class SocialNetworksClass {
 	
 	/// <summary>
-	/// No shown code reads these fields or raises the event.
+	/// No code reads these fields or raises the event.
 	/// </summary>
 	public string m_FacebookUserName;
 
