@@ -70,14 +70,14 @@ public class UIMapScrollView : MonoBehaviour
                 lNewMap.GetComponentInChildren<UIDragScrollView>().scrollView = lScrollView;
                 // The map data is copied into locals inside the loop so each click handler keeps
                 // its own map.
-                string MapName = CurMap.ID;
+                string MapID = CurMap.ID;
                 if (IsMulti)
                 {
                     // Multiplayer buttons only pick the map in the options; campaign buttons ask
                     // before loading.
                     EventDelegate.Set(lNewMap.GetComponent<UIButton>().onClick, delegate()
                     {
-                        m_MultiOptions.SetMap(MapName);
+                        m_MultiOptions.SetMap(MapID);
                     });
                 }
                 else
@@ -86,7 +86,7 @@ public class UIMapScrollView : MonoBehaviour
                     {
                         MenuManager.ShowPopupWithParams(UIPopup.eType.YesNo, "POPUP_LOADMAP", delegate()
                         {
-                            MapLoader.Instance.LoadMap(MapName);
+                            MapLoader.Instance.LoadMap(MapID);
                         },
                         null, true, false, CurMap.CampaignCountry, Localization.Get(CurMap.Name));
                     });
