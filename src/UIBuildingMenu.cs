@@ -47,7 +47,7 @@ public class UIBuildingMenu : MonoBehaviour
 		}
 		
 		// Retrieving our production label (hidden if production isn't possible)
-		UILabel[] _lbl = m_ProductionToggle[1].transform.GetComponentsInChildren<UILabel>(true);
+		UILabel[] _lbl = m_ProductionToggle[(int)eMenuType.Produce].transform.GetComponentsInChildren<UILabel>(true);
 		foreach(UILabel it in _lbl)
 		{
 			if(it.name.Contains("Label"))
@@ -75,7 +75,7 @@ public class UIBuildingMenu : MonoBehaviour
 		// The Produce tab label and toggle are disabled when the container cannot produce.
 		m_ProductionLabel.SetActive(_SquadronContainer.CanProduce());
 		m_PsvPerCountry.ForEach(psw => psw.Setup(_SquadronContainer));
-		m_ProductionToggle[1].enabled = _SquadronContainer.CanProduce();
+		m_ProductionToggle[(int)eMenuType.Produce].enabled = _SquadronContainer.CanProduce();
 	}
 	
 	// Called when a menu toggle changes
@@ -101,8 +101,8 @@ public class UIBuildingMenu : MonoBehaviour
 	public void CloseMenu()
 	{
         // If the production tab is shown, switch back to the manage tab (the menu will always be closed on it)
-        if(m_ProductionToggle.Length == 2 && m_ProductionToggle[1].value)
-			m_ProductionToggle[0].value = true;
+        if(m_ProductionToggle.Length == 2 && m_ProductionToggle[(int)eMenuType.Produce].value)
+			m_ProductionToggle[(int)eMenuType.Manage].value = true;
 		
 		EventDelegate.Execute(onCloseCall);
 		MenuManager.HideBuildingMenu(false);
