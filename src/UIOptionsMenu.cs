@@ -123,10 +123,10 @@ public class UIOptionsMenu : UIMenuSelectionCheckBeforeChange
 			
 			// Every control's parent is collected, including hidden ones, so empty holders can be
 			// hidden below.
-			GameObject testCursor = cursor.transform.parent.gameObject;
-			if(optionsHolders.Contains(testCursor) == false)
+			GameObject cursorHolder = cursor.transform.parent.gameObject;
+			if(optionsHolders.Contains(cursorHolder) == false)
 			{
-				optionsHolders.Add(testCursor);
+				optionsHolders.Add(cursorHolder);
 			}
 		}
 
@@ -158,10 +158,10 @@ public class UIOptionsMenu : UIMenuSelectionCheckBeforeChange
 				cursor.gameObject.SetActive(false);
 			}
 			
-			GameObject testCursor = cursor.transform.parent.gameObject;
-			if(optionsHolders.Contains(testCursor) == false)
+			GameObject cursorHolder = cursor.transform.parent.gameObject;
+			if(optionsHolders.Contains(cursorHolder) == false)
 			{
-				optionsHolders.Add(testCursor);
+				optionsHolders.Add(cursorHolder);
 			}
 		}
 		
