@@ -113,10 +113,10 @@ public class UISubtitles : MonoBehaviour
 			float fTime = 0;
 			// Read from the right, each field is worth 60 times the previous one. "00:01:02,5"
 			// gives 2.5 + 1×60 + 0 = 62.5 seconds.
-			string[] vt = _ToParse.Replace(",", ".").Split(new char[]{ ':' });
-			for (int i = vt.Length - 1; i >= 0; i--)
+			string[] timeFields = _ToParse.Replace(",", ".").Split(new char[]{ ':' });
+			for (int i = timeFields.Length - 1; i >= 0; i--)
 			{
-				fTime += fMul * float.Parse(vt[i], System.Globalization.CultureInfo.InvariantCulture);
+				fTime += fMul * float.Parse(timeFields[i], System.Globalization.CultureInfo.InvariantCulture);
 				fMul *= 60;
 			}
 			return fTime;
