@@ -72,8 +72,8 @@ public class UICounterSprite : MonoBehaviour
 
         m_CurrentCount = newValue;
         // Shortens the range if it would pass Maximum.
-        int max = m_Maximum - minIndex - delta;
-        if (max < 0) delta += max;
+        int slotsLeft = m_Maximum - minIndex - delta;
+        if (slotsLeft < 0) delta += slotsLeft;
         m_Sprites.GetRange(minIndex, delta).ForEach(lambda);
     }
 
