@@ -31,16 +31,16 @@ public class UIMultiplayerScore : MonoBehaviour
         // Registers with the StartManager so Setup calls made before Start are deferred until this
         // manager reports itself started.
         StartManager.Instance.AddManagerToWait(this);
-        m_Players = new GamePlayer[2];
-        m_PlayerNameLabels = new UILabel[2];
-        m_PlayerScoreLabels = new UILabel[2];
+        m_Players = new GamePlayer[GameManager.NUM_PLAYERS];
+        m_PlayerNameLabels = new UILabel[GameManager.NUM_PLAYERS];
+        m_PlayerScoreLabels = new UILabel[GameManager.NUM_PLAYERS];
 
-        m_From = new int[2];
-        m_To = new int[2];
-        m_Step = new int[2];
-        m_CurrentCounts = new int[2];
+        m_From = new int[GameManager.NUM_PLAYERS];
+        m_To = new int[GameManager.NUM_PLAYERS];
+        m_Step = new int[GameManager.NUM_PLAYERS];
+        m_CurrentCounts = new int[GameManager.NUM_PLAYERS];
 
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < GameManager.NUM_PLAYERS; ++i)
             m_CurrentCounts[i] = 0;
 
         m_NumFinished = 0;
@@ -66,7 +66,7 @@ public class UIMultiplayerScore : MonoBehaviour
                 // ignored.
                 if (int.TryParse(label.name.Substring(label.name.LastIndexOf("_") + 1), out i))
                 {
-                    if (i >= 0 && i < 2)
+                    if (i >= 0 && i < GameManager.NUM_PLAYERS)
                     {
                         if (label.name.Contains("PlayerName"))
                             m_PlayerNameLabels[i] = label;
@@ -135,7 +135,7 @@ public class UIMultiplayerScore : MonoBehaviour
     private void Update()
     {
         m_NumFinished = 0;
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < GameManager.NUM_PLAYERS; ++i)
         {
             if (UpdatePlayer(i))
                 ++m_NumFinished;
@@ -143,7 +143,7 @@ public class UIMultiplayerScore : MonoBehaviour
 
         // Both counters must report done in the same frame; only then does the count end and
         // onCountEnd fire once.
-        if (m_NumFinished >= 2)
+        if (m_NumFinished >= GameManager.NUM_PLAYERS)
         {
             enabled = false;
             EventDelegate.Execute(onCountEnd);
@@ -152,7 +152,7 @@ public class UIMultiplayerScore : MonoBehaviour
 
     private void SetupCounters(int _NumPlayer, int _To, float _Time, int _From = 0)
     {
-        if (_NumPlayer < 0 || _NumPlayer >= 2)
+        if (_NumPlayer < 0 || _NumPlayer >= GameManager.NUM_PLAYERS)
         {
             Debug.LogError("Multiplayer Score SetupCounters called with improper num player " + _NumPlayer + "!!!");
             return;
@@ -203,7 +203,7 @@ public class UIMultiplayerScore : MonoBehaviour
         m_Players[0] = _Player1;
         m_Players[1] = _Player2;
 
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < GameManager.NUM_PLAYERS; ++i)
         {
             m_PlayerNameLabels[i].text = m_Players[i].Name;
             SetupCounters(i, m_Players[i].Score, _Time, 0);
@@ -213,13 +213,13 @@ public class UIMultiplayerScore : MonoBehaviour
     // Starts the code that updates the counters
     public void StartCount()
     {
-        if (m_Players == null || m_Players.Length != 2)
+        if (m_Players == null || m_Players.Length != GameManager.NUM_PLAYERS)
         {
             Debug.LogError("Multiplayer Score wasn't properly setup before StartCount!!!");
             return;
         }
 
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < GameManager.NUM_PLAYERS; ++i)
             m_CurrentCounts[i] = m_From[i];
         m_NumFinished = 0;
 
@@ -235,7 +235,7 @@ public class UIMultiplayerScore : MonoBehaviour
     /// </summary>
     public void EndCount()
     {
-        for (int i = 0; i < 2; ++i)
+        for (int i = 0; i < GameManager.NUM_PLAYERS; ++i)
             m_CurrentCounts[i] = m_To[i];
     }
 }
